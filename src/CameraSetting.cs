@@ -1,0 +1,153 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+
+
+/// <summary>
+/// 相机配置文件，获取相机参数，进行相机相关初始化
+/// </summary>
+public class CameraSetting : MonoBehaviour
+{
+    /// <summary>
+    /// 相机的类型
+    /// </summary>
+    public int Camertype;
+    /// <summary>
+    /// 相机的每秒帧数
+    /// </summary>
+    public int CamerFPS;
+    /// <summary>
+    /// 相机的宽
+    /// </summary>
+    public int CamerWidth;
+    /// <summary>
+    /// 相机的高
+    /// </summary>
+    public int CamerHeight;
+
+
+
+    private WebCamTexture t;
+
+    private WebCamDevice[] mWebCamDevices;
+
+    private bool isDebug;
+    private bool isNeedSetCamera = true;
+
+    void Start()
+    {
+
+        isDebug = gameObject.GetComponentInParent<CameraTrack>().isDebug;
+
+        StartCoroutine(initWebCamera());
+    }
+
+
+
+
+
+    IEnumerator initWebCamera()
+    {
+
+        // Waits for the camera permission prompt. If it is refused, no texture is made, t stays
+        // null, and the stop, pause and start methods do nothing.
+        yield return Application.RequestUserAuthorization(UserAuthorization.WebCam);
+
+        if (Application.HasUserAuthorization(UserAuthorization.WebCam))
+        {
+
+            mWebCamDevices = WebCamTexture.devices;
+
+            // Camertype is an index into WebCamTexture.devices, so it must be below the number of
+            // cameras on the device.
+            string imageurl = mWebCamDevices[Camertype].name;
+
+
+            t = new WebCamTexture(imageurl);
+            t.requestedFPS = CamerFPS;
+            t.requestedHeight = CamerHeight;
+            t.requestedWidth = CamerWidth;
+
+            GetComponent<MeshRenderer>().material.mainTexture = t;
+
+            t.Play();
+
+
+            // Turns the quad by the rotation the texture reports, about its forward axis.
+            gameObject.transform.localRotation *= Quaternion.AngleAxis(t.videoRotationAngle, Vector3.forward);
+
+        }
+
+
+    }
+
+    void Update()
+    {
+
+        // Runs once the texture reports a real size above 200 pixels. It then switches itself off,
+        // and StartWebCamera turns it back on.
+        if (isNeedSetCamera && t != null && t.width > 200 && t.height > 200)
+        { 
+            // Scales the quad to the frame's pixel size. Negative x mirrors it; y is flipped
+            // unless the frame is already vertically mirrored.
+            gameObject.transform.localScale = new Vector3(t.width * -1, t.height * (t.videoVerticallyMirrored ? 1 : -1), 1f);
+            // Field of view is 2·atan(half height / distance) in degrees, less 1. For a height of
+            // 720 at z = 360, atan(1) = 45°, giving 89°.
+            gameObject.GetComponentInParent<Camera>().fieldOfView = Mathf.Atan(t.height / 2f / gameObject.transform.localPosition.z) * 57.29578f * 2f - 1;
+            isNeedSetCamera = t.width < 200 && t.height < 200;
+        }
+
+    }
+
+
+    public void StopWebCamera()
+    {
+
+        if (t != null)
+        {
+
+            t.Stop();
+
+        }
+
+    }
+
+    public void PauseWebCamera()
+    {
+
+        if (t != null)
+        {
+
+            if (t.isPlaying)
+            {
+
+                t.Pause();
+            }
+
+
+        }
+
+
+    }
+
+
+
+    public void StartWebCamera()
+    {
+
+        if (t != null)
+        {
+
+            t.Play();
+
+            isNeedSetCamera = true;
+
+        }
+
+
+    }
+
+
+
+}

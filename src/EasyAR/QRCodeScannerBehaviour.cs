@@ -1,0 +1,9 @@
+namespace EasyAR
+{
+    /// <summary>
+    /// Adds nothing; all behaviour comes from QRCodeScannerBaseBehaviour.
+    /// </summary>
+    public class QRCodeScannerBehaviour : QRCodeScannerBaseBehaviour
+    {
+    }
+}
