@@ -11,7 +11,7 @@ public class AsyncCircleImageDownload : MonoBehaviour
 {
 
     public Sprite placeholder;
-    public CircleImage image;
+    public Image image;
     public string url = string.Empty;
     /// <summary>
     /// The trailing slash lets a file name be appended directly.
@@ -43,7 +43,7 @@ public class AsyncCircleImageDownload : MonoBehaviour
             return _instance;
         }
     }
-    public static void LoadImageAsyn(GameObject obj, string url, CircleImage image, Sprite placeholder = null)
+    public static void LoadImageAsyn(GameObject obj, string url, Image image, Sprite placeholder = null)
     {
 
         if (obj == null)
@@ -91,7 +91,7 @@ public class AsyncCircleImageDownload : MonoBehaviour
         return true;
     }
 
-    public void SetAsyncImage(string url, CircleImage image)
+    public void SetAsyncImage(string url, Image image)
     {
         // The placeholder shows until the coroutine replaces it.
         image.sprite = placeholder;
@@ -106,7 +106,7 @@ public class AsyncCircleImageDownload : MonoBehaviour
         }
     }
 
-    IEnumerator DownloadImage(string url, CircleImage image)
+    IEnumerator DownloadImage(string url, Image image)
     {
         Debug.Log("downloading new image :" + path + url.GetHashCode());
         WWW www = new WWW(url);
@@ -121,7 +121,7 @@ public class AsyncCircleImageDownload : MonoBehaviour
         image.sprite = mSp;
     }
 
-    IEnumerator LoadLocalImage(string url, CircleImage image)
+    IEnumerator LoadLocalImage(string url, Image image)
     {
         string filePath = "file://" + path + url.GetHashCode();
         Debug.Log("getting local image: " + filePath);

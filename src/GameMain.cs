@@ -108,6 +108,7 @@ public class GameMain
         }
 
         loadAssetComponent = gamemainObj.AddComponent<LoadAssets>();
+        EffectManager.Instance.LoadUIBundleAsyn();
 
     }
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using com.ootii.Messages;
 using AssetBundles;
-using Rabbit.Multimedia;
 
 /// <summary>
 /// 服务器特效

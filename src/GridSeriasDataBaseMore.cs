@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using com.ootii.Messages;
 using AssetBundles;
-using DoozyUI;
 
 public class GridSeriasDataBaseMore : MonoBehaviour {
 	static System.Action qr;

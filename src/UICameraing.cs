@@ -3,7 +3,6 @@ using System;
 using EasyAR;
 using UnityEngine.UI;
 using DG.Tweening;
-using MiroBex;
 using BestHTTP;
 using System.IO;
 using LitJson;

@@ -14,7 +14,7 @@ using UnityEditor;
 //录制视频
 public class UICameraingSerias : UIBase
 {
-    public static void Open(DataBase database, float delayshow = 0.5f)
+    public static void Open(DataBase database = null, float delayshow = 0.5f)
     {
         if (curUICameraing != null)
         {
