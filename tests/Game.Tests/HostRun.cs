@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -19,14 +20,9 @@ public sealed class HostRun : IDisposable
         Server = AssetServer.Server.Start(www ?? Path.Combine(Repo, "stubs", "AssetServer", "www"));
     }
 
-    static string FindRepo()
+    static string FindRepo([CallerFilePath] string file = "")
     {
-        string dir = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(dir, "stubs", "AssetServer")))
-        {
-            dir = Path.GetDirectoryName(dir);
-        }
-        return dir;
+        return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
     }
 
     /// <summary>A copy of the server's data, to change for one test.</summary>
