@@ -20,6 +20,7 @@ public class EffectManager
 
     public EffectManager()
     {
+        InitEffectList();
     }
 
     public static EffectManager Instance

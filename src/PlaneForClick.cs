@@ -33,6 +33,7 @@ public class PlaneForClick : MonoBehaviour
     void Awake()
     {
         MessageDispatcher.AddListener(MessageCode.RESET_PLANE_CLICK, RESET_PLANE_CLICK);
+        MessageDispatcher.AddListener(MessageCode.START_RECORD, START_RECORD);
     }
 
     void Start()
@@ -226,6 +227,7 @@ public class PlaneForClick : MonoBehaviour
     private void OnDestroy()
     {
         MessageDispatcher.RemoveListener(MessageCode.RESET_PLANE_CLICK, RESET_PLANE_CLICK);
+        MessageDispatcher.RemoveListener(MessageCode.START_RECORD, START_RECORD);
     }
 
     /// <summary>
@@ -237,9 +239,14 @@ public class PlaneForClick : MonoBehaviour
         if (EffectManager.Instance.CurEffectGO != null)
         {
             EffectVideoMono mono = EffectManager.Instance.CurEffectGO.GetComponent<EffectVideoMono>();
+            EffectVideoTemplateMono template = EffectManager.Instance.CurEffectGO.GetComponent<EffectVideoTemplateMono>();
             if (mono != null)
             {
                 mono.RePlayOrPlayVideo();
+            }
+            else if (template != null)
+            {
+                template.RePlayOrPlayVideo();
             }
             else
             {

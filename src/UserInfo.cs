@@ -32,7 +32,7 @@ public class UserInfo
 
     public static bool HasPay(DataBase database)
     {
-        string key = database.id;
+        string key = database.iconurl;
         string value = PlayerPrefs.GetString(key, string.Empty);
         if (!string.IsNullOrEmpty(value))
         {
@@ -57,6 +57,7 @@ public class UserInfo
         if (productid.Equals("VIP"))
         {
             PlayerPrefs.SetInt("VIP", 1);
+            DataAllSerias.Instance.SetAllDataBase();
             MessageDispatcher.SendMessageData(MessageCode.PAY_FINISH_VIP, productid);
         }
     }

@@ -26,6 +26,8 @@ public static class Program
         }
         Directory.CreateDirectory(data);
         Application.SetPersistentDataPath(data);
+        // The device's camera folder, which the code expects to exist.
+        Directory.CreateDirectory(ConstSettings.ANDROID_SYSTEM_CAMERA_PATH);
         SceneManager.sceneLoaded += (scene, mode) =>
         {
             if (scene.name == "HelloARRecording")
@@ -33,6 +35,8 @@ public static class Program
                 BuildScene("HelloARRecording.scene");
             }
         };
+        // --offline: no network from the start, so the splash's Awake already finds none.
+        Application.Offline = Array.IndexOf(args, "--offline") >= 0;
         UISplash.Open();
         Player.Step();
         string line;
@@ -54,6 +58,8 @@ public static class Program
             }
         }
         Console.WriteLine("host: quit");
+        // As the player does on quit: the scene is destroyed (OnDestroy runs).
+        Player.Reset();
         return 0;
     }
 
@@ -75,6 +81,10 @@ public static class Program
                 return;
             case "tree":
                 Tree(a.Length > 1 ? Find(a[1]).transform : null);
+                return;
+            case "transform":
+                Transform tr = Find(a[1]).transform;
+                Console.WriteLine(tr.name + " position=" + Xyz(tr.position) + " localEulerAngles=" + Xyz(tr.localEulerAngles) + " localScale=" + Xyz(tr.localScale));
                 return;
             case "key":
                 Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1]));
@@ -208,6 +218,11 @@ public static class Program
         {
             Print(c, depth + 1);
         }
+    }
+
+    static string Xyz(Vector3 v)
+    {
+        return string.Join(";", new[] { v.x, v.y, v.z }.Select(f => (Math.Round(f, 2) + 0.0).ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)));
     }
 
     static Vector2 lastTouch;

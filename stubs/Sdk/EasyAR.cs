@@ -266,13 +266,24 @@ namespace EasyAR
                 pixels = ReadFrame();
             }
             Debug.Log("[EasyAR] Recorder: stop recording, " + count + " frame(s)");
+            string error = Save(path, header, pixels); // the file is complete at stop, its statuses follow
             later.Add(1, () =>
             {
                 Report(Status.VideoStop, "stopped");
                 Report(Status.Stop, "stopped");
                 Report(Status.Finished, "stopped");
             });
-            later.Add(2, () => Save(path, header, pixels));
+            later.Add(2, () =>
+            {
+                if (error != null)
+                {
+                    Report(Status.VideoError, error);
+                    return;
+                }
+                Report(Status.Save, path);
+                Report(Status.Saved, path);
+                Report(Status.FileSucceeded, path);
+            });
         }
 
         private byte[] ReadFrame()
@@ -286,12 +297,11 @@ namespace EasyAR
             return texture.GetRawTextureData();
         }
 
-        private void Save(string path, string header, byte[] pixels)
+        private string Save(string path, string header, byte[] pixels)
         {
             if (pixels == null)
             {
-                Report(Status.VideoError, "no frames recorded");
-                return;
+                return "no frames recorded";
             }
             try
             {
@@ -304,13 +314,10 @@ namespace EasyAR
             }
             catch (Exception e)
             {
-                Report(Status.VideoError, e.Message);
-                return;
+                return e.Message;
             }
             Debug.Log("[EasyAR] Recorder: wrote " + path);
-            Report(Status.Save, path);
-            Report(Status.Saved, path);
-            Report(Status.FileSucceeded, path);
+            return null;
         }
 
         private void Report(Status status, string msg)

@@ -151,6 +151,7 @@ namespace OldMoatGames
     public enum GifPlayerState
     {
         Uninitialized,
+        Idle,
         Loading,
         Ready,
         Playing,
@@ -177,6 +178,12 @@ namespace OldMoatGames
         public int Width { get; private set; }
 
         public int Height { get; private set; }
+
+        /// <summary>Uninitialized until its own Awake, then idle until Init.</summary>
+        protected void Awake()
+        {
+            State = GifPlayerState.Idle;
+        }
 
         public void Init()
         {

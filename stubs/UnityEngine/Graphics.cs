@@ -50,14 +50,7 @@ namespace UnityEngine
 
         internal void Fill(byte r, byte g, byte b, byte a)
         {
-            byte[] p = Pixels;
-            for (int i = 0; i < p.Length; i += 4)
-            {
-                p[i] = r;
-                p[i + 1] = g;
-                p[i + 2] = b;
-                p[i + 3] = a;
-            }
+            System.Runtime.InteropServices.MemoryMarshal.Cast<byte, uint>(Pixels.AsSpan()).Fill(BitConverter.ToUInt32(new[] { r, g, b, a }, 0));
         }
 
         /// <summary>Draws src scaled to this texture's size (nearest pixel); blends by src alpha if asked.</summary>
@@ -69,6 +62,11 @@ namespace UnityEngine
             int sh = src.height;
             if (sw == 0 || sh == 0)
             {
+                return;
+            }
+            if (!blend && sw == w && sh == h && src.HasAlpha == HasAlpha)
+            {
+                Buffer.BlockCopy(s, 0, d, 0, d.Length);
                 return;
             }
             for (int y = 0; y < h; y++)
@@ -84,6 +82,10 @@ namespace UnityEngine
                         continue;
                     }
                     int a = s[si + 3];
+                    if (a == 0)
+                    {
+                        continue;
+                    }
                     for (int k = 0; k < 4; k++)
                     {
                         d[di + k] = (byte)((s[si + k] * a + d[di + k] * (255 - a) + 127) / 255);

@@ -153,6 +153,10 @@ public static class View
             {
                 FieldInfo f = k.GetField(member, all);
                 PropertyInfo p = f == null ? k.GetProperty(member, all) : null;
+                if (f != null && (f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType)))
+                {
+                    return; // a reference field's value names the object it binds to (Bind)
+                }
                 if (f != null || (p != null && p.CanWrite))
                 {
                     f?.SetValue(target, Convert(value, f.FieldType));
@@ -243,7 +247,8 @@ public static class View
 
     /// <summary>
     /// Each null serialized reference field (GameObject, Transform or a component type; not [HideInInspector]) is set
-    /// from the nearest descendant-or-self (breadth first) named like the field that has such a thing.
+    /// from the nearest descendant-or-self (breadth first) named like the field, or like the name the view gives it as its
+    /// value (Type(field=objectName)), that has such a thing.
     /// </summary>
     static void Bind(GameObject go)
     {
@@ -251,11 +256,12 @@ public static class View
         {
             foreach (FieldInfo f in Bindable(c.GetType()).Where(f => f.GetValue(c) == null))
             {
+                string name = go.node?.Parts.Where(p => FindType(p.Type, go.node.Line) == c.GetType()).SelectMany(p => p.Values).FirstOrDefault(v => v.Key == f.Name).Value ?? f.Name;
                 var queue = new Queue<Transform>(new[] { go.transform });
                 while (queue.Count > 0)
                 {
                     Transform t = queue.Dequeue();
-                    Object v = t.name != f.Name ? null : f.FieldType == typeof(GameObject) ? t.gameObject : t.gameObject.GetComponent(f.FieldType);
+                    Object v = t.name != name ? null : f.FieldType == typeof(GameObject) ? t.gameObject : t.gameObject.GetComponent(f.FieldType);
                     if (v != null)
                     {
                         f.SetValue(c, v);

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -13,6 +15,8 @@ public sealed class HostRun : IDisposable
     public readonly AssetServer.Server Server;
     public readonly string Data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
     public string Output = string.Empty;
+    /// <summary>More Host arguments (e.g. --offline).</summary>
+    public string Args = string.Empty;
 
     public HostRun(string www = null)
     {
@@ -39,10 +43,11 @@ public sealed class HostRun : IDisposable
         return target;
     }
 
-    /// <summary>Runs the Host with these commands on stdin and returns what it printed.</summary>
-    public string Run(string script)
+    /// <summary>Runs the Host with these commands on stdin and returns what it printed. With <paramref name="when"/>,
+    /// stdin stays open until a printed line contains it; then <paramref name="step"/> runs and <paramref name="then"/> follows.</summary>
+    public string Run(string script, string when = null, Action step = null, string then = "")
     {
-        var info = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Host.dll")}\" --server {Server.Url} --data \"{Data}\"")
+        var info = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Host.dll")}\" --server {Server.Url} --data \"{Data}\" {Args}")
         {
             RedirectStandardInput = true,
             RedirectStandardOutput = true,
@@ -52,9 +57,27 @@ public sealed class HostRun : IDisposable
         info.Environment.Remove("http_proxy");
         using var process = Process.Start(info);
         var stderr = process.StandardError.ReadToEndAsync();
-        var stdout = process.StandardOutput.ReadToEndAsync();
         process.StandardInput.Write(script.Replace("\r", ""));
-        process.StandardInput.Close();
+        if (when == null)
+        {
+            process.StandardInput.Close();
+        }
+        var stdout = Task.Run(() =>
+        {
+            var text = new StringBuilder();
+            for (string line; (line = process.StandardOutput.ReadLine()) != null;)
+            {
+                text.Append(line).Append('\n');
+                if (when != null && line.Contains(when))
+                {
+                    when = null;
+                    step();
+                    process.StandardInput.Write(then.Replace("\r", ""));
+                    process.StandardInput.Close();
+                }
+            }
+            return text.ToString();
+        });
         if (!process.WaitForExit(180000))
         {
             process.Kill();

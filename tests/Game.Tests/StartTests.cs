@@ -3,6 +3,13 @@ using Xunit;
 
 public class StartTests
 {
+    static readonly string Config = Path.Combine("u3d", "AssetBundles", "1.0", "config.txt");
+
+    static int Count(string text, string part)
+    {
+        return text.Split(part).Length - 1;
+    }
+
     [Fact]
     public void StartListsTheFreeEntriesAndSavesTheConfig()
     {
@@ -13,5 +20,63 @@ public class StartTests
         Assert.Equal(2, tree.Split("GridSeriasDataBase\n").Length - 1);
         Assert.Contains("GridSeriasDataBaseMore", tree);
         Assert.True(File.Exists(Path.Combine(host.Data, "config.txt")));
+    }
+
+    [Fact]
+    public void ServerWithoutConfigFallsBackToTheSavedOne()
+    {
+        string www = HostRun.CopyWww();
+        string saved = File.ReadAllText(Path.Combine(www, Config));
+        File.Delete(Path.Combine(www, Config));
+        using var host = new HostRun(www);
+        File.WriteAllText(Path.Combine(host.Data, "config.txt"), saved);
+        string output = host.Run("wait 3\ntree UIShowListSerias\n");
+        Assert.Contains("ConfigFileLoad load from local", output);
+        Assert.Equal(2, Count(output, "GridSeriasDataBase\n"));
+        Assert.DoesNotContain("初始化失败", output);
+    }
+
+    [Fact]
+    public void NoConfigAsksToRetryOrQuit()
+    {
+        string www = HostRun.CopyWww();
+        File.Delete(Path.Combine(www, Config));
+        using var host = new HostRun(www);
+        string output = host.Run("wait 3\ntree UIMessage\nsend UIMessage clickOK\nwait 1\ntree UIMessage\nsend UIMessage clickCancel\ntree\n");
+        Assert.Equal(2, Count(output, "ConfigFileLoad url:"));
+        Assert.Equal(2, Count(output, "\"初始化失败,请检查网络您的网络.\""));
+        Assert.Contains("btn1Text \"重试\"", output);
+        Assert.DoesNotContain("UIShowListSerias", output);
+        Assert.Contains("host: quit", output);
+        Assert.DoesNotContain("> tree\n", output);
+    }
+
+    [Fact]
+    public void RetryLoadsTheConfigOnceTheNetworkIsBack()
+    {
+        using var host = new HostRun();
+        string output = host.Run("offline on\nwait 2\ntree UIMessage\noffline off\nsend UIMessage clickOK\nwait 3\ntree UIShowListSerias\n");
+        Assert.Contains("\"初始化失败,请检查网络您的网络.\"", output);
+        Assert.Contains("ConfigFileLoad load from server", output);
+        Assert.Equal(2, Count(output, "GridSeriasDataBase\n"));
+    }
+
+    [Fact]
+    public void OfflineSplashWaitsForTheNetworkAndBackKeyQuits()
+    {
+        using var host = new HostRun();
+        host.Args = "--offline";
+        string output = host.Run("wait 1\nsend UISplash ClickEnter\ntree\nwait 3\noffline off\nsend UISplash ClickEnter\nwait 3\n"
+            + "tree UIShowListSerias\nopen UIOpenFolder\nkey Escape\nwait 1\ntree UIMessage\nkey Escape\ntree UIMessage\nsend UIMessage clickOK\nwait 1\n");
+        string offline = output.Substring(0, output.IndexOf("> offline off"));
+        Assert.Contains("UISplash", offline);
+        Assert.Contains("text \"网络不太好噢,请检查网络状况.\"", offline);
+        Assert.DoesNotContain("GameMain", offline);
+        Assert.Equal(2, Count(output, "GridSeriasDataBase\n"));
+        Assert.Contains("> tree UIMessage\nerror: not found: UIMessage\n> key Escape\n> tree UIMessage\nUIMessage\n", output);
+        Assert.Contains("text \"您将要退出应用?\"", output);
+        Assert.Contains("btn1Text \"退出\"", output);
+        Assert.DoesNotContain("> wait 1\n", output.Substring(output.LastIndexOf("> key Escape")));
+        Assert.Contains("host: quit\n[TalkingData] session stopped", output);
     }
 }
