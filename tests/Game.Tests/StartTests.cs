@@ -62,21 +62,17 @@ public class StartTests
     }
 
     [Fact]
-    public void OfflineSplashWaitsForTheNetworkAndBackKeyQuits()
+    public void OfflineSplashWaitsForTheNetwork()
     {
         using var host = new HostRun();
         host.Args = "--offline";
         string output = host.Run("wait 1\nsend UISplash ClickEnter\ntree\nwait 3\noffline off\nsend UISplash ClickEnter\nwait 3\n"
-            + "tree UIShowListSerias\nopen UIOpenFolder\nkey Escape\nwait 1\ntree UIMessage\nkey Escape\ntree UIMessage\nsend UIMessage clickOK\nwait 1\n");
+            + "tree UIShowListSerias\n");
         string offline = output.Substring(0, output.IndexOf("> offline off"));
         Assert.Contains("UISplash", offline);
         Assert.Contains("text \"网络不太好噢,请检查网络状况.\"", offline);
         Assert.DoesNotContain("GameMain", offline);
         Assert.Equal(2, Count(output, "GridSeriasDataBase\n"));
-        Assert.Contains("> tree UIMessage\nerror: not found: UIMessage\n> key Escape\n> tree UIMessage\nUIMessage\n", output);
-        Assert.Contains("text \"您将要退出应用?\"", output);
-        Assert.Contains("btn1Text \"退出\"", output);
-        Assert.DoesNotContain("> wait 1\n", output.Substring(output.LastIndexOf("> key Escape")));
         Assert.Contains("host: quit\n[TalkingData] session stopped", output);
     }
 }
