@@ -109,7 +109,7 @@ namespace AssetBundles
         }
     }
 
-    /// <summary>A yield-able load: done when its bundle is loaded or has failed.</summary>
+    /// <summary>A yield-able load: done when its bundle is loaded or has failed, never in the frame that made it.</summary>
     public abstract class AssetBundleLoadAssetOperation : IEnumerator
     {
         public object Current
@@ -136,6 +136,7 @@ namespace AssetBundles
         private readonly string bundleName;
         private readonly string assetName;
         private readonly Type type;
+        private readonly int frame = Time.frameCount;
         private Object asset;
         private bool done;
 
@@ -148,7 +149,7 @@ namespace AssetBundles
 
         public override bool IsDone()
         {
-            if (!done)
+            if (!done && Time.frameCount != frame)
             {
                 LoadedAssetBundle bundle = AssetBundleManager.GetLoadedAssetBundle(bundleName, out string error);
                 if (error != null)

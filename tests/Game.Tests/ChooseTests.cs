@@ -22,6 +22,7 @@ public class ChooseTests
         string output = host.Run("wait 3\nsend UIShowListSerias BtnClickRefreshPosition\ntransform PlaneForClick\n"
             + "send GridSeriasDataBase#1 BtnClick\nsend GridSeriasDataBase#0 BtnClick\ntree UIShowListSerias/panelGO/gridGO\n"
             + "wait 3\ntree PlaneForClick\ntree UIShowListSerias/panelGO\n"
+            + "send GridSeriasDataBase#1 BtnClick\nwait 3\nsend GridSeriasDataBase#0 BtnClick\nwait 3\ntree PlaneForClick\n"
             + "send UIShowListSerias BtnClickVolumeClose\ntree UIShowListSerias/panelGO/volumeOpenGO\n"
             + "send UIShowListSerias BtnClickVolumeOpen\nsend UIShowListSerias BtnClickUse\nwait 1\ntree UIShowListSerias\ntree UICameraingSerias\n");
         Assert.Contains("PlaneForClick position=0;0;4 localEulerAngles=270;0;0", output);
@@ -29,6 +30,7 @@ public class ChooseTests
             Part(output, "tree UIShowListSerias/panelGO/gridGO", "wait"));
         Assert.Contains("videoPlayer open Absolute " + Path.Combine(host.Data, "VideoCache", "effect01.mp4"), output);
         Assert.EndsWith("PlaneForClick\n  effect01\n    videoPlayer\n", Part(output, "tree PlaneForClick", "tree"));
+        Assert.EndsWith("PlaneForClick\n  effect01\n    videoPlayer\n", Part(output.Substring(output.LastIndexOf("> tree PlaneForClick")), "tree PlaneForClick", "send"));
         string list = Part(output, "tree UIShowListSerias/panelGO\n", "send");
         Assert.Contains("      image sprite=?\n      selectedimage\n    GridSeriasDataBase\n      image sprite=?\n    GridSeriasDataBaseMore", list);
         Assert.Matches("sliderProgress slider=0\\.[1-9]", list);
