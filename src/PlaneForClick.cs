@@ -69,6 +69,8 @@ public class PlaneForClick : MonoBehaviour
         {
             if (EffectManager.Instance.CurEffectGO != null)
             {
+                EffectVideoTemplateMono template = EffectManager.Instance.CurEffectGO.GetComponent<EffectVideoTemplateMono>();
+                DataBase dataBase = template != null ? template.dataBase : null;
                 // The old effect is destroyed before the new copy is made, so only one effect
                 // exists under the plane at a time.
                 GameObject.DestroyImmediate(EffectManager.Instance.CurEffectGO);
@@ -76,6 +78,10 @@ public class PlaneForClick : MonoBehaviour
                 if(prefab)
                 {
                     GameObject obj = GameObject.Instantiate(prefab);
+                    if (dataBase != null)
+                    {
+                        obj.GetComponent<EffectVideoTemplateMono>().dataBase = dataBase;
+                    }
                     Utils.RemoveNameClone(obj);
                     GameObject parent = this.gameObject;
                     if (parent != null)

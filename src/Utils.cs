@@ -56,14 +56,7 @@ public static class Utils
 
     public static void CopyFile(string src, string dst)
     {
-        try
-        {
-            File.Copy(src, dst, true);
-        }
-        catch (Exception e)
-        {
-            Debug.Log("CopyFile error:" + e.Message);
-        }
+        File.Copy(src, dst, true);
     }
 
     public static void DelFile(string path)
@@ -80,7 +73,7 @@ public static class Utils
     public static void DeleteVideoFileFromLocal(string path)
     {
         DelFile(path);
-        DelFile(path.Replace(ConstSettings.EXT_MP4, ConstSettings.EXT_JPG));
+        DelFile(path?.Replace(ConstSettings.EXT_MP4, ConstSettings.EXT_JPG));
     }
 
     /// <summary>

@@ -32,7 +32,8 @@ public class CaptureTests
         string video = null;
         string header = null;
         Vector2 thumb = Vector2.zero;
-        string output = host.Run(ToCamera + "send UICameraingSerias StartRecord\nwait 2\nsend UICameraingSerias StopRecord\nwait 1\n"
+        string output = host.Run(ToCamera + "send UICameraingSerias BtnClickBackCameraingView\nsend UIMessage clickCancel\ntree UIMessage\n"
+            + "send UICameraingSerias StartRecord\nwait 2\nsend UICameraingSerias StopRecord\nwait 1\n"
             + "tree PlaneForClick\nwait 3\nsend UICameraingSerias StopRecord\nwait 0.5\ntree\nwait 1.5\ntree\n",
             "UIShare filefullpath:", () =>
             {
@@ -43,6 +44,7 @@ public class CaptureTests
             },
             "send UIShare BtnClickFinish\nwait 1\nsend UICameraingSerias BtnClickBackCameraingView\ntree UIMessage\nsend UIMessage clickCancel\n");
 
+        Assert.Contains("> tree UIMessage\nerror: not found", output);
         Assert.Matches(@"TX_\d{4}-\d\d-\d\d_\d\d-\d\d-\d\d\.mp4$", video);
         Assert.StartsWith("EASYAR-RECORDING frames=", header);
         Assert.Equal(new Vector2(720, 1280), thumb);

@@ -26,13 +26,13 @@ public class ChooseTests
             + "send UIShowListSerias BtnClickVolumeClose\ntree UIShowListSerias/panelGO/volumeOpenGO\n"
             + "send UIShowListSerias BtnClickVolumeOpen\nsend UIShowListSerias BtnClickUse\nwait 1\ntree UIShowListSerias\ntree UICameraingSerias\n");
         Assert.Contains("PlaneForClick position=0;0;4 localEulerAngles=270;0;0", output);
-        Assert.Contains("downloadedimage\n    selectedimage\n  GridSeriasDataBase\n    image sprite=?\n    undownloadimage\n    downloadedimage\n  GridSeriasDataBaseMore",
+        Assert.Contains("downloadedimage\n    selectedimage\n  GridSeriasDataBase\n    image sprite=?\n    undownloadimage\n    downloadedimage\n  GridSeriasDataBase\n",
             Part(output, "tree UIShowListSerias/panelGO/gridGO", "wait"));
         Assert.Contains("videoPlayer open Absolute " + Path.Combine(host.Data, "VideoCache", "effect01.mp4"), output);
         Assert.EndsWith("PlaneForClick\n  effect01\n    videoPlayer\n", Part(output, "tree PlaneForClick", "tree"));
         Assert.EndsWith("PlaneForClick\n  effect01\n    videoPlayer\n", Part(output.Substring(output.LastIndexOf("> tree PlaneForClick")), "tree PlaneForClick", "send"));
         string list = Part(output, "tree UIShowListSerias/panelGO\n", "send");
-        Assert.Contains("      image sprite=?\n      selectedimage\n    GridSeriasDataBase\n      image sprite=?\n    GridSeriasDataBaseMore", list);
+        Assert.Contains("      image sprite=?\n      selectedimage\n    GridSeriasDataBase\n      image sprite=?\n    GridSeriasDataBase\n", list);
         Assert.Matches("sliderProgress slider=0\\.[1-9]", list);
         Assert.Contains("videoPlayer volume 0\n> tree UIShowListSerias/panelGO/volumeOpenGO\nerror: not found", output);
         Assert.Contains("videoPlayer volume 1", Part(output, "send UIShowListSerias BtnClickVolumeOpen", "send"));

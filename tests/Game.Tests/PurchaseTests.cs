@@ -25,12 +25,14 @@ public class PurchaseTests
     {
         using var host = new HostRun();
         string output = host.Run(OpenAll
-            + "pointer UIAllSerias/panelRoot/ScrollView enddrag 0 0\nwait 1\ntree UIMessagePayVipRequest\n"
+            + "pointer UIAllSerias/panelRoot/ScrollView drag 0 0 0 640\npointer UIAllSerias/panelRoot/ScrollView enddrag 0 0\ntree UIMessagePayVipRequest/panelTrans\n"
+            + "pointer UIAllSerias/panelRoot/ScrollView drag 0 0 0 640\npointer UIAllSerias/panelRoot/ScrollView enddrag 0 0\nwait 1\ntree UIMessagePayVipRequest\n"
             + "send UIMessagePayVipRequest clickCancel\ntree UIMessagePayVipRequest\n"
             + "send GridDataBaseForUIAllSeriasVip ClickVip\nwait 1\nsend UIMessagePayVipRequest clickOK\n"
             + "wait 1.5\ntree UIMessagePayFininsh\nsend UIMessagePayFininsh clickOK\nwait 0.5\ntree UIMessageTimer\n"
             + "tree UIAllSerias\n");
-        string box = After(output, "tree UIMessagePayVipRequest");
+        Assert.Contains("enddrag 0 0\n0.5\n> tree UIMessagePayVipRequest/panelTrans\nerror: not found", output);
+        string box = After(output, "tree UIMessagePayVipRequest\n");
         Assert.Contains("btn1Text \"解锁全部\"", box);
         string drag = After(output, "pointer UIAllSerias");
         Assert.Contains("gifPlayer init " + Path.Combine(host.Data, "vip1.gif"), drag);
@@ -59,7 +61,7 @@ public class PurchaseTests
         Assert.Contains("Effect 02", all);
         Assert.DoesNotContain("GridDataBaseForUIAllSeriasVip", all);
         string list = After(output, "tree UIShowListSerias");
-        Assert.Equal(4, list.Split("GridSeriasDataBase\n").Length - 1);
+        Assert.Equal(5, list.Split("GridSeriasDataBase\n").Length - 1);
         Assert.DoesNotContain("imageLock", list);
         Assert.Contains("\"VIP\":1", Prefs(host));
     }

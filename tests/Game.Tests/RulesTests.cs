@@ -74,7 +74,7 @@ public class RulesTests : IDisposable
     {
         string config = File.ReadAllText(Path.Combine(HostRun.Repo, "stubs", "AssetServer", "www", "u3d", "AssetBundles", "1.0", "config.txt"));
         Assert.True(DataAllSerias.ParseJsonData(config));
-        Assert.Equal(new[] { "101", "201" }, DataAllSerias.Instance.GetAllUnlockDataBase().ConvertAll(d => d.id));
+        Assert.Equal(new[] { "101", "201", "203" }, DataAllSerias.Instance.GetAllUnlockDataBase().ConvertAll(d => d.id));
         Assert.False(DataAllSerias.ParseJsonData("{\"release\":1,\"listAllSerias\":[]}"));
     }
 

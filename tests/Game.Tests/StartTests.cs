@@ -17,7 +17,7 @@ public class StartTests
         string output = host.Run("wait 3\ntree UIShowListSerias\n");
         Assert.Contains("ConfigFileLoad load from server", output);
         string tree = output.Substring(output.IndexOf("> tree"));
-        Assert.Equal(2, tree.Split("GridSeriasDataBase\n").Length - 1);
+        Assert.Equal(3, tree.Split("GridSeriasDataBase\n").Length - 1);
         Assert.Contains("GridSeriasDataBaseMore", tree);
         Assert.True(File.Exists(Path.Combine(host.Data, "config.txt")));
     }
@@ -32,7 +32,7 @@ public class StartTests
         File.WriteAllText(Path.Combine(host.Data, "config.txt"), saved);
         string output = host.Run("wait 3\ntree UIShowListSerias\n");
         Assert.Contains("ConfigFileLoad load from local", output);
-        Assert.Equal(2, Count(output, "GridSeriasDataBase\n"));
+        Assert.Equal(3, Count(output, "GridSeriasDataBase\n"));
         Assert.DoesNotContain("初始化失败", output);
     }
 
@@ -58,7 +58,7 @@ public class StartTests
         string output = host.Run("offline on\nwait 2\ntree UIMessage\noffline off\nsend UIMessage clickOK\nwait 3\ntree UIShowListSerias\n");
         Assert.Contains("\"初始化失败,请检查网络您的网络.\"", output);
         Assert.Contains("ConfigFileLoad load from server", output);
-        Assert.Equal(2, Count(output, "GridSeriasDataBase\n"));
+        Assert.Equal(3, Count(output, "GridSeriasDataBase\n"));
     }
 
     [Fact]
@@ -72,7 +72,7 @@ public class StartTests
         Assert.Contains("UISplash", offline);
         Assert.Contains("text \"网络不太好噢,请检查网络状况.\"", offline);
         Assert.DoesNotContain("GameMain", offline);
-        Assert.Equal(2, Count(output, "GridSeriasDataBase\n"));
+        Assert.Equal(3, Count(output, "GridSeriasDataBase\n"));
         Assert.Contains("host: quit\n[TalkingData] session stopped", output);
     }
 }
