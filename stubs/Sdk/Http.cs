@@ -15,14 +15,6 @@ namespace BestHTTP
         Get,
     }
 
-    public enum HTTPRequestStates
-    {
-        Initial,
-        Processing,
-        Finished,
-        Error,
-    }
-
     public delegate void OnRequestFinishedDelegate(HTTPRequest originalRequest, HTTPResponse response);
 
     public class HTTPResponse
@@ -43,7 +35,7 @@ namespace BestHTTP
     /// <summary>
     /// Send starts the request (tracked by the player, so it is done by the next frame) and the
     /// callback runs on the loop with the response; on a network failure or when
-    /// Application.Offline is set the response is null and State is Error. An HTTP error status
+    /// Application.Offline is set the response is null. An HTTP error status
     /// is still a response.
     /// </summary>
     public class HTTPRequest
@@ -57,12 +49,8 @@ namespace BestHTTP
             this.callback = callback;
         }
 
-        /// <summary>Stand-in only: Error when the response is null.</summary>
-        public HTTPRequestStates State { get; private set; }
-
         public HTTPRequest Send()
         {
-            State = HTTPRequestStates.Processing;
             Task<HTTPResponse> task = Application.Offline ? Task.FromResult<HTTPResponse>(null) : Fetch();
             Player.Track(task);
             SdkLoop.Add(() =>
@@ -72,7 +60,6 @@ namespace BestHTTP
                     return false;
                 }
                 HTTPResponse response = task.Result;
-                State = response == null ? HTTPRequestStates.Error : HTTPRequestStates.Finished;
                 if (response == null)
                 {
                     Debug.Log("[BestHTTP] request failed: " + uri);

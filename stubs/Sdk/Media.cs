@@ -5,7 +5,7 @@ using EasyAR;
 using UnityEngine;
 
 /// <summary>
-/// Loads a file:// path or an http(s) URL, reports ready on a later frame and plays by advancing
+/// Loads a file:// path, reports ready on a later frame and plays by advancing
 /// its position with the frame time; the video texture is a blank frame of the video's size.
 /// </summary>
 public class MediaPlayerCtrl : MonoBehaviour
@@ -44,9 +44,8 @@ public class MediaPlayerCtrl : MonoBehaviour
     {
         UnLoad();
         Debug.Log("[MediaPlayerCtrl] " + name + " load " + path);
-        bool url = path != null && (path.StartsWith("http://") || path.StartsWith("https://"));
         string file = path != null && path.StartsWith("file://") ? path.Substring("file://".Length) : path;
-        if (!url && (string.IsNullOrEmpty(file) || !File.Exists(file)))
+        if (string.IsNullOrEmpty(file) || !File.Exists(file))
         {
             state = State.Error;
             Debug.Log("[MediaPlayerCtrl] " + name + " error " + MEDIAPLAYER_ERROR.MEDIA_ERROR_IO + ": cannot read " + path);
@@ -57,7 +56,7 @@ public class MediaPlayerCtrl : MonoBehaviour
         {
             int width;
             int height;
-            VideoFileInfo.Read(url ? null : file, out duration, out width, out height);
+            VideoFileInfo.Read(file, out duration, out width, out height);
             texture = new Texture2D(width, height);
             state = m_bAutoPlay || playWhenReady ? State.Playing : State.Ready;
             Debug.Log("[MediaPlayerCtrl] " + name + " ready " + width + "x" + height + " " + duration + " s");

@@ -92,19 +92,10 @@ public static class PlayerPrefs
     public static void SetInt(string key, int value) => Put(key, value);
     public static void SetFloat(string key, float value) => Put(key, value);
     public static void SetString(string key, string value) => Put(key, value ?? string.Empty);
-    public static bool HasKey(string key) => Values.ContainsKey(key);
-    public static void DeleteKey(string key) => Put(key, null);
 
     static void Put(string key, object value)
     {
-        if (value == null)
-        {
-            Values.Remove(key);
-        }
-        else
-        {
-            Values[key] = value;
-        }
+        Values[key] = value;
         Save();
     }
 

@@ -565,16 +565,6 @@ public class MonoBehaviour : Behaviour
         c.Advance();
         return c;
     }
-
-    public void StopCoroutine(Coroutine routine)
-    {
-        if (routine != null)
-        {
-            routine.done = true;
-        }
-    }
-
-    public void StopAllCoroutines() => Player.StopCoroutines(this);
 }
 
 public class Transform : Component, IEnumerable
@@ -587,7 +577,6 @@ public class Transform : Component, IEnumerable
     public Vector3 localScale { get; set; } = Vector3.one;
     public Transform parent { get { return parentT; } set { SetParent(value, true); } }
     public int childCount => children.Count;
-    public Transform GetChild(int index) => children[index];
     public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
     public void SetParent(Transform p, bool worldPositionStays = true)

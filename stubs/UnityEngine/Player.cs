@@ -47,11 +47,10 @@ namespace UnityEngine
                 c.Call("Start");
             }
             Each(all, "Update");
-            Resume(false);
+            Resume();
             Each(all, "LateUpdate");
             Raise(OnFrame);
             Raise(new Action(Camera.RenderAll));
-            Resume(true);
             Each(Components(), "OnGUI");
             foreach ((Object Target, float Time) d in destroyQueue.Where(d => d.Time <= Time.time + 1e-4f).ToList())
             {
@@ -144,9 +143,9 @@ namespace UnityEngine
             }
         }
 
-        static void Resume(bool endOfFrame)
+        static void Resume()
         {
-            foreach (Coroutine c in coroutines.ToList().Where(c => !c.done && c.AtEndOfFrame == endOfFrame && (endOfFrame || c.Ready)))
+            foreach (Coroutine c in coroutines.ToList().Where(c => !c.done && c.Ready))
             {
                 c.Advance();
             }
@@ -172,29 +171,12 @@ namespace UnityEngine
 
     public static class Time
     {
-        static readonly Stopwatch clock = Stopwatch.StartNew();
-
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; } = 1f / 30f;
         public static int frameCount { get; internal set; }
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
     }
 
     public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            this.seconds = seconds;
-        }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
     {
     }
 
@@ -210,7 +192,6 @@ namespace UnityEngine
         internal readonly MonoBehaviour owner;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         object wait;
-        float until;
         int frame;
         internal bool done;
 
@@ -220,10 +201,8 @@ namespace UnityEngine
             stack.Push(routine);
         }
 
-        internal bool AtEndOfFrame => wait is WaitForEndOfFrame;
-
         /// <summary>Resumes at most once a frame, when what it yielded is over (null: the next frame).</summary>
-        internal bool Ready => frame != Time.frameCount && (wait is WaitForSeconds ? Time.time >= until - 1e-4f : wait is WWW www ? www.isDone
+        internal bool Ready => frame != Time.frameCount && (wait is WWW www ? www.isDone
             : wait is AsyncOperation op ? op.isDone : !(wait is Coroutine co) || co.done);
 
         internal void Advance()
@@ -255,7 +234,6 @@ namespace UnityEngine
                     }
                     continue;
                 }
-                until = Time.time + (wait as WaitForSeconds)?.seconds ?? 0f;
                 return;
             }
             done = true;

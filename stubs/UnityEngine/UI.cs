@@ -16,7 +16,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { calls.Add(call); }
         public void RemoveListener(UnityAction call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
 
         public void Invoke()
         {
@@ -33,7 +32,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
         public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
 
         public void Invoke(T0 arg0)
         {
@@ -74,7 +72,6 @@ namespace UnityEngine.EventSystems
 
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
     }
 
     public interface IEventSystemHandler
@@ -263,7 +260,7 @@ namespace UnityEngine.UI
     /// Scroll position 0..1 per axis (vertical 1 = top), kept in step with its scrollbars; a drag
     /// moves it by the pointer delta over the screen size.
     /// </summary>
-    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class ScrollRect : UIBehaviour, IDragHandler, IEndDragHandler
     {
         public class ScrollRectEvent : UnityEvent<Vector2>
         {
@@ -277,7 +274,6 @@ namespace UnityEngine.UI
         public Scrollbar horizontalScrollbar;
         public Scrollbar verticalScrollbar;
 
-        public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 
         public Vector2 normalizedPosition
@@ -315,11 +311,6 @@ namespace UnityEngine.UI
             set { normalizedPosition = new Vector2(position.x, value); }
         }
 
-        public void StopMovement()
-        {
-            velocity = Vector2.zero;
-        }
-
         void Start()
         {
             if (horizontalScrollbar != null)
@@ -332,11 +323,6 @@ namespace UnityEngine.UI
                 verticalScrollbar.value = position.y;
                 verticalScrollbar.onValueChanged.AddListener(v => verticalNormalizedPosition = v);
             }
-        }
-
-        public virtual void OnBeginDrag(PointerEventData eventData)
-        {
-            StopMovement();
         }
 
         public virtual void OnDrag(PointerEventData eventData)
@@ -392,12 +378,6 @@ namespace UnityEngine.UI
             {
                 options.Add(new OptionData(n));
             }
-        }
-
-        public void ClearOptions()
-        {
-            options.Clear();
-            current = 0;
         }
     }
 }

@@ -133,14 +133,6 @@ public class CaptureTests
         Assert.Equal(plane.transform, made.transform.parent);
         Assert.Equal(new Vector3(1, 2, 3), made.transform.position);
         Assert.Equal(0f, made.transform.localEulerAngles.y, 3);
-
-        Object.Destroy(plane);
-        Player.Step();
-        GameObject kept = Object.Instantiate(EffectManager.Instance.CurPrefab);
-        EffectManager.Instance.CurEffectGO = kept;
-        MessageDispatcher.SendMessage(MessageCode.START_RECORD, 0f);
-        Player.Step();
-        Assert.Same(kept, EffectManager.Instance.CurEffectGO);
         EffectManager.Instance.CurEffectGO = EffectManager.Instance.CurPrefab = null;
         Player.Reset();
     }

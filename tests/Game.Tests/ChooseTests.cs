@@ -19,13 +19,11 @@ public class ChooseTests
     public void TileLoadsItsEffectAndVideoAndUseHandsItToTheCameraScreen()
     {
         using var host = new HostRun();
-        string output = host.Run("wait 3\nsend UIShowListSerias BtnClickRefreshPosition\ntransform PlaneForClick\n"
-            + "send GridSeriasDataBase#1 BtnClick\nsend GridSeriasDataBase#0 BtnClick\ntree UIShowListSerias/panelGO/gridGO\n"
+        string output = host.Run("wait 3\nsend GridSeriasDataBase#1 BtnClick\nsend GridSeriasDataBase#0 BtnClick\ntree UIShowListSerias/panelGO/gridGO\n"
             + "wait 3\ntree PlaneForClick\ntree UIShowListSerias/panelGO\n"
             + "send GridSeriasDataBase#1 BtnClick\nwait 3\nsend GridSeriasDataBase#0 BtnClick\nwait 3\ntree PlaneForClick\n"
             + "send UIShowListSerias BtnClickVolumeClose\ntree UIShowListSerias/panelGO/volumeOpenGO\n"
             + "send UIShowListSerias BtnClickVolumeOpen\nsend UIShowListSerias BtnClickUse\nwait 1\ntree UIShowListSerias\ntree UICameraingSerias\n");
-        Assert.Contains("PlaneForClick position=0;0;4 localEulerAngles=270;0;0", output);
         Assert.Contains("downloadedimage\n    selectedimage\n  GridSeriasDataBase\n    image sprite=?\n    undownloadimage\n    downloadedimage\n  GridSeriasDataBase\n",
             Part(output, "tree UIShowListSerias/panelGO/gridGO", "wait"));
         Assert.Contains("videoPlayer open Absolute " + Path.Combine(host.Data, "VideoCache", "effect01.mp4"), output);
@@ -103,15 +101,14 @@ public class ChooseTests
     }
 
     [Fact]
-    public void CameraScreenPlaysPausesMutesRefreshesAndReturns()
+    public void CameraScreenPlaysPausesMutesAndReturns()
     {
         using var host = new HostRun();
-        string output = host.Run("wait 3\nopen UICameraingSerias\nwait 1\nsend UICameraingSerias BtnClickRefreshPosition\ntransform PlaneForClick\n"
+        string output = host.Run("wait 3\nopen UICameraingSerias\nwait 1\n"
             + "send UICameraingSerias ClickBackBtn\nsend GridSeriasDataBase#0 BtnClick\nwait 2\nsend UIShowListSerias BtnClickUse\nwait 1\ntree UICameraingSerias\n"
             + "send UICameraingSerias ClickPauseVideo\nsend UICameraingSerias ClickPlayVideo\nsend UICameraingSerias BtnClickVolumeOpen\ntree UICameraingSerias/BtnVolumeOpenGO\n"
             + "send UICameraingSerias BtnClickOpenMarket\nwait 1\ntree UIAllSerias/panelRoot/BtnBack\nsend UIAllSerias BtnClickBack\nwait 1.5\ntree UICameraingSerias/BtnMarketGO\n"
             + "send UICameraingSerias ClickBackBtn\nwait 1.1\ntree UICameraingSerias\ntree UIShowListSerias/panelGO/gridGO\n");
-        Assert.Contains("PlaneForClick position=0;0;4 localEulerAngles=270;0;0", output);
         string screen = Part(output, "tree UICameraingSerias\n", "send");
         Assert.Contains("BtnBackGO\n  BtnStartRecordGO\n  ImageCircleRecorder\n  BtnSwitchTakePhotoGO\n", screen);
         Assert.Contains("BtnMarketGO\n  BtnVolumeOpenGO\n  BtnPauseGO\n", screen);

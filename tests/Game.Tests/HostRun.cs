@@ -13,13 +13,16 @@ public sealed class HostRun : IDisposable
 {
     public static readonly string Repo = FindRepo();
     public readonly AssetServer.Server Server;
+    readonly string copy;
     public readonly string Data = Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
     public string Output = string.Empty;
     /// <summary>More Host arguments (e.g. --offline).</summary>
     public string Args = string.Empty;
 
+    /// <summary>A given <paramref name="www"/> (a CopyWww) is deleted with the run.</summary>
     public HostRun(string www = null)
     {
+        copy = www;
         Directory.CreateDirectory(Data);
         Server = AssetServer.Server.Start(www ?? Path.Combine(Repo, "stubs", "AssetServer", "www"));
     }
@@ -83,7 +86,6 @@ public sealed class HostRun : IDisposable
             process.Kill();
         }
         Output = stdout.Result + stderr.Result;
-        File.WriteAllText(Data + ".log", Output);
         return Output;
     }
 
@@ -91,5 +93,9 @@ public sealed class HostRun : IDisposable
     {
         Server.Stop();
         Directory.Delete(Data, true);
+        if (copy != null)
+        {
+            Directory.Delete(copy, true);
+        }
     }
 }

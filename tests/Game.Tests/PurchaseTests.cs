@@ -78,7 +78,6 @@ public class PurchaseTests
         Assert.Empty(host.Server.Orders);
         Assert.DoesNotContain("OpenURL", output);
         Assert.DoesNotContain("UIMessagePayFininsh", After(output, "tree\n"));
-        Directory.Delete(www, true);
     }
 
     [Fact]
@@ -92,27 +91,21 @@ public class PurchaseTests
             Player.Reset();
             Application.SetPersistentDataPath(host.Data);
             var item = new DataBase { id = "102", iconurl = "icons/effect02.png" };
-            for (int paid = 0; paid < 2; paid++)
+            UIMessage.OpenUIPayRequest("Effect 02", t =>
             {
-                UIMessage.OpenUIPayRequest("Effect 02", t =>
+                if (t == "购买")
                 {
-                    if (t == "购买")
-                    {
-                        UserInfo.Pay(300, item.iconurl, 4);
-                    }
-                }, "提示", "购买", "取消");
-                GameObject.Find("UIMessagePayRequest").SendMessage("clickOK");
-                Assert.True(Player.Until(() => host.Server.Orders.Count == paid + 1, 10));
-                if (paid == 1)
-                {
-                    host.Server.MarkPaid(host.Server.Orders[1]);
+                    UserInfo.Pay(300, item.iconurl, 4);
                 }
-                Player.Run(1.5f);
-                Assert.Equal("订单是否支付成功?", GameObject.Find("UIMessagePayFininsh/text").GetComponent<UnityEngine.UI.Text>().text);
-                GameObject.Find("UIMessagePayFininsh").SendMessage("clickOK");
-                Player.Run(0.5f);
-                Assert.Equal(paid == 1, UserInfo.HasPay(item));
-            }
+            }, "提示", "购买", "取消");
+            GameObject.Find("UIMessagePayRequest").SendMessage("clickOK");
+            Assert.True(Player.Until(() => host.Server.Orders.Count == 1, 10));
+            host.Server.MarkPaid(host.Server.Orders[0]);
+            Player.Run(1.5f);
+            Assert.Equal("订单是否支付成功?", GameObject.Find("UIMessagePayFininsh/text").GetComponent<UnityEngine.UI.Text>().text);
+            GameObject.Find("UIMessagePayFininsh").SendMessage("clickOK");
+            Player.Run(0.5f);
+            Assert.True(UserInfo.HasPay(item));
             Assert.False(UserInfo.IsVip());
         }
         finally

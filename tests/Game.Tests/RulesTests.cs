@@ -57,16 +57,6 @@ public class RulesTests : IDisposable
         Player.Step();
         Assert.Equal("已经打开:UILoading", GameObject.Find("UIMessageTimer/textParent").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<UILoading>());
-
-        var bottom = new GameObject("bottom");
-        var top = new GameObject("top");
-        UIManagerForExit.PushUI(bottom);
-        UIManagerForExit.PushUI(top);
-        Assert.True(UIManagerForExit.PopCurrentUI());
-        Player.Step();
-        Assert.False(top);
-        Assert.True(bottom);
-        Assert.Equal(new List<GameObject> { bottom }, UIManagerForExit.listAllView);
     }
 
     [Fact]

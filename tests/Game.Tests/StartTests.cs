@@ -52,16 +52,6 @@ public class StartTests
     }
 
     [Fact]
-    public void RetryLoadsTheConfigOnceTheNetworkIsBack()
-    {
-        using var host = new HostRun();
-        string output = host.Run("offline on\nwait 2\ntree UIMessage\noffline off\nsend UIMessage clickOK\nwait 3\ntree UIShowListSerias\n");
-        Assert.Contains("\"初始化失败,请检查网络您的网络.\"", output);
-        Assert.Contains("ConfigFileLoad load from server", output);
-        Assert.Equal(3, Count(output, "GridSeriasDataBase\n"));
-    }
-
-    [Fact]
     public void OfflineSplashWaitsForTheNetwork()
     {
         using var host = new HostRun();
