@@ -47,7 +47,7 @@ namespace AssetServer
 
         Server(string wwwRoot, int port)
         {
-            root = Path.TrimEndingDirectorySeparator(Path.GetFullPath(wwwRoot));
+            root = Path.GetFullPath(wwwRoot);
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
