@@ -111,6 +111,10 @@ public class AsyncCircleImageDownload : MonoBehaviour
         Debug.Log("downloading new image :" + path + url.GetHashCode());
         WWW www = new WWW(url);
         yield return www;
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            yield break;
+        }
         Texture2D tex2D = www.texture;
         // The image is re-encoded as PNG whatever its source format, so cached files are always
         // PNG.

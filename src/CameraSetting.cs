@@ -34,6 +34,7 @@ public class CameraSetting : MonoBehaviour
 
     private bool isDebug;
     private bool isNeedSetCamera = true;
+    private int appliedRotationAngle = 0;
 
     void Start()
     {
@@ -73,10 +74,6 @@ public class CameraSetting : MonoBehaviour
 
             t.Play();
 
-
-            // Turns the quad by the rotation the texture reports, about its forward axis.
-            gameObject.transform.localRotation *= Quaternion.AngleAxis(t.videoRotationAngle, Vector3.forward);
-
         }
 
 
@@ -95,6 +92,10 @@ public class CameraSetting : MonoBehaviour
             // Field of view is 2·atan(half height / distance) in degrees, less 1. For a height of
             // 720 at z = 360, atan(1) = 45°, giving 89°.
             gameObject.GetComponentInParent<Camera>().fieldOfView = Mathf.Atan(t.height / 2f / gameObject.transform.localPosition.z) * 57.29578f * 2f - 1;
+            // Turns the quad by the rotation the frames report, about its forward axis, less the
+            // turn already applied.
+            gameObject.transform.localRotation *= Quaternion.AngleAxis(t.videoRotationAngle - appliedRotationAngle, Vector3.forward);
+            appliedRotationAngle = t.videoRotationAngle;
             isNeedSetCamera = t.width < 200 && t.height < 200;
         }
 

@@ -40,9 +40,6 @@ public class ConfigFileLoader : MonoBehaviour {
                 if (string.IsNullOrEmpty(w.error))
                 {
                     text = w.text;
-                    // A good download overwrites the saved copy, which a later failed request
-                    // falls back to.
-                    SaveConfigToLocal(text);
                     Debug.Log("ConfigFileLoad load from server");
                 }
                 else
@@ -55,9 +52,11 @@ public class ConfigFileLoader : MonoBehaviour {
                 if (!string.IsNullOrEmpty(text))
                 {
                     Debug.Log("ConfigFileLoad :" + text);
-                    // The callback runs only when DataAllSerias accepts the text.
+                    // The callback runs only when DataAllSerias accepts the text. Only accepted text
+                    // overwrites the saved copy, which a later failed request falls back to.
                     if (DataAllSerias.ParseJsonData(text))
                     {
+                        SaveConfigToLocal(text);
                         callback();
                     }
                     else

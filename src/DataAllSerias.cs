@@ -67,7 +67,6 @@ public class DataAllSerias
         try
         {
             DataAllSerias data = JsonUtility.FromJson<DataAllSerias>(jsontext);
-            instance = data;
             if (data == null)
             {
                 return false;
@@ -78,7 +77,8 @@ public class DataAllSerias
                 return false;
             }
 
-            instance.SetAllDataBase();
+            data.SetAllDataBase();
+            instance = data;
             return true;
         }
         catch (Exception e)

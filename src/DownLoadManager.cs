@@ -34,9 +34,9 @@ public class DownLoadManager : MonoBehaviour
 
     public void StartDownLoad(string filename, string url, string savetopath)
     {
-        // Downloads are keyed by filename. The entry is removed only by the success message, so a
-        // repeated filename is refused while its entry remains.
-        if (dicFileNameToGO.ContainsKey(filename))
+        // Downloads are keyed by filename. The entry is removed by the success message; a failed
+        // download destroys its object, so a repeated filename is refused only while one runs.
+        if (dicFileNameToGO.ContainsKey(filename) && dicFileNameToGO[filename] != null)
         {
             UIMessageTimer.OpenUI("资源正在加载中...", 1);
             return;
@@ -46,7 +46,7 @@ public class DownLoadManager : MonoBehaviour
 
         GameObject gameobject = new GameObject();
 
-        dicFileNameToGO.Add(filename, gameobject);
+        dicFileNameToGO[filename] = gameobject;
 
         DownLoadMono downLoadMono = gameobject.AddComponent<DownLoadMono>();
 

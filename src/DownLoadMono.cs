@@ -40,7 +40,7 @@ public class DownLoadMono : MonoBehaviour
             byte[] bytes = www.bytes;
 
             Utils.PrintLogDic(www.responseHeaders);
-            if (bytes.Length > 0 && !www.responseHeaders["STATUS"].Contains("302"))
+            if (string.IsNullOrEmpty(www.error) && bytes.Length > 0 && !www.responseHeaders["STATUS"].Contains("302"))
             {
                 CreatFile(bytes);
                 MessageDispatcher.SendMessage(this, MessageCode.DOWNLOAD_FILE_SUCC, filename);
@@ -58,7 +58,7 @@ public class DownLoadMono : MonoBehaviour
                 {
                     UIMessageTimer.OpenUI("文件下载失败:" + filename, 1);
                 }
-
+                Destroy(gameObject);
 
             }
         }
@@ -66,6 +66,7 @@ public class DownLoadMono : MonoBehaviour
         {
             UIMessageTimer.OpenUI(www.error, 1);
         }
+        www.Dispose();
     }
 
     private void CreatFile(byte[] bytes)

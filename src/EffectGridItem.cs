@@ -37,6 +37,10 @@ public class EffectGridItem : MonoBehaviour
     #region 自己定义的
     void OnDestroy()
     {
+        if (desc != null)
+        {
+            LeanTween.cancel(desc.id);
+        }
         MessageDispatcher.RemoveListener(MessageCode.ASSETBUNDLE_DOWNLOADED, ASSETBUNDLE_DOWNLOADED);
     }
 
@@ -85,8 +89,10 @@ public class EffectGridItem : MonoBehaviour
             DisableAll();
         }
 
-        // configdata is read here without a null check, unlike above.
-        SetImageSprite(EffectManager.Instance.LoadSpriteFromUIBundle(configdata.uiName));
+        if (configdata != null)
+        {
+            SetImageSprite(EffectManager.Instance.LoadSpriteFromUIBundle(configdata.uiName));
+        }
     }
 
     void ASSETBUNDLE_DOWNLOADED(IMessage message)
@@ -149,8 +155,11 @@ public class EffectGridItem : MonoBehaviour
             desc = null;
             LeanTween.delayedCall(1F, () =>
             {
-                downloadedGO.SetActive(false);
-                downloadGO.SetActive(false);
+                if (downloadedGO != null)
+                {
+                    downloadedGO.SetActive(false);
+                    downloadGO.SetActive(false);
+                }
             });
         });
     }
@@ -185,14 +194,20 @@ public class EffectGridItem : MonoBehaviour
             desc = null;
             LeanTween.value(curF, 0F, 0.5F).setOnUpdate((float t, object o) =>
             {
-                downloadGO.GetComponent<Image>().fillAmount = t;
+                if (downloadGO != null)
+                {
+                    downloadGO.GetComponent<Image>().fillAmount = t;
+                }
             }).setOnComplete(() =>
             {
                 desc = null;
                 LeanTween.delayedCall(1F, () =>
                 {
-                    downloadedGO.SetActive(false);
-                    downloadGO.SetActive(false);
+                    if (downloadedGO != null)
+                    {
+                        downloadedGO.SetActive(false);
+                        downloadGO.SetActive(false);
+                    }
                 });
             });
         }

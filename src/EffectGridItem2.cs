@@ -167,8 +167,12 @@ public class EffectGridItem2 : MonoBehaviour {
 			}).setOnComplete(()=>{
 				desc = null;
 				LeanTween.delayedCall(1.0f,()=>{
-					downloadedimage.gameObject.SetActive (false);
-					undownloadimage.gameObject.SetActive (false);
+					if (downloadedimage != null) {
+						downloadedimage.gameObject.SetActive (false);
+					}
+					if (undownloadimage != null) {
+						undownloadimage.gameObject.SetActive (false);
+					}
 				});
 			});
 	}
@@ -178,8 +182,8 @@ public class EffectGridItem2 : MonoBehaviour {
 	/// 停止下载动画
 	/// </summary>
 	public void StopDownloadAni(){
-		downloadedimage.gameObject.SetActive (false);
-		downloadedimage.GetComponent<Image> ().fillAmount = 0.0f;
+		undownloadimage.gameObject.SetActive (false);
+		undownloadimage.GetComponent<Image> ().fillAmount = 0.0f;
 		if (desc != null) {
 			LeanTween.cancel(desc.id);
 			desc = null;
@@ -205,12 +209,18 @@ public class EffectGridItem2 : MonoBehaviour {
 			// 0.4 empties at about 0.8 per second.
 			LeanTween.value (currentt, (0.0f), 0.5f)
 				.setOnUpdate ((float t,object o) => {
-					undownloadimage.fillAmount = t;
+					if (undownloadimage != null) {
+						undownloadimage.fillAmount = t;
+					}
 				}).setOnComplete(()=>{
 					desc = null;
 					LeanTween.delayedCall(1.0f,()=>{
-						downloadedimage.gameObject.SetActive (false);
-						undownloadimage.gameObject.SetActive (false);
+						if (downloadedimage != null) {
+							downloadedimage.gameObject.SetActive (false);
+						}
+						if (undownloadimage != null) {
+							undownloadimage.gameObject.SetActive (false);
+						}
 					});
 				});
 		}

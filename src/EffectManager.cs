@@ -93,6 +93,7 @@ public class EffectManager
         GameObject prefab = obj as GameObject;
         if (prefab)
         {
+            DestroyCurrentEffect();
             GameObject go = Object.Instantiate(prefab) as GameObject;
 
 

@@ -14,6 +14,8 @@ public class EffectVideoMono : MonoBehaviour
 
     bool hasReady = false;
 
+    float videoZScale = 0;
+
     void Awake()
     {
         MessageDispatcher.AddListener(MessageCode.DOWNLOAD_FILE_SUCC, DOWNLOAD_FILE_SUCC);
@@ -113,6 +115,7 @@ public class EffectVideoMono : MonoBehaviour
                 videoPlayer.EnableAutoPlay = true;
                 videoPlayer.EnableLoop = true;
                 videoPlayer.Type = VideoPlayerBaseBehaviour.VideoType.TransparentSideBySide;
+                videoPlayer.VideoReadyEvent -= OnVideoReady;
                 videoPlayer.VideoReadyEvent += OnVideoReady;
                 videoPlayer.OpenWhenStart = true;
                 videoPlayer.Open();
@@ -155,7 +158,11 @@ public class EffectVideoMono : MonoBehaviour
             if (height != 0 && width != 0)
             {
                 float ratio = height / (width / 2);
-                Vector3 newscale = new Vector3(currentScale.x, currentScale.y, currentScale.z * ratio);
+                if (videoZScale == 0)
+                {
+                    videoZScale = currentScale.z;
+                }
+                Vector3 newscale = new Vector3(currentScale.x, currentScale.y, videoZScale * ratio);
                 videoPlayer.gameObject.transform.localScale = newscale;
                 Debug.Log("Video New Scale:" + newscale.ToString());
             }

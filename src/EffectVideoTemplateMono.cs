@@ -14,6 +14,8 @@ public class EffectVideoTemplateMono : MonoBehaviour
 
     bool hasReady = false;
 
+    float videoZScale = 0;
+
     public static bool bVolumeOpen()
     {
         if (instance != null && instance.videoPlayer != null && instance.videoPlayer.Volume > 0.9f)
@@ -137,6 +139,7 @@ public class EffectVideoTemplateMono : MonoBehaviour
                 videoPlayer.EnableAutoPlay = true;
                 videoPlayer.EnableLoop = true;
                 videoPlayer.Type = VideoPlayerBaseBehaviour.VideoType.TransparentSideBySide;
+                videoPlayer.VideoReadyEvent -= OnVideoReady;
                 videoPlayer.VideoReadyEvent += OnVideoReady;
                 videoPlayer.OpenWhenStart = true;
                 videoPlayer.Open();
@@ -179,7 +182,11 @@ public class EffectVideoTemplateMono : MonoBehaviour
             if (height != 0 && width != 0)
             {
                 float ratio = height / (width / 2);
-                Vector3 newscale = new Vector3(currentScale.x, currentScale.y, currentScale.z * ratio);
+                if (videoZScale == 0)
+                {
+                    videoZScale = currentScale.z;
+                }
+                Vector3 newscale = new Vector3(currentScale.x, currentScale.y, videoZScale * ratio);
                 videoPlayer.gameObject.transform.localScale = newscale;
                 Debug.Log("Video New Scale:" + newscale.ToString());
             }

@@ -60,7 +60,7 @@ public class GifPlayer : MonoBehaviour
     public void Play()
     {
         //if a GIF is playing or loading, ignore the play request
-        if (AnimatedGifPlayer.State == GifPlayerState.Playing || AnimatedGifPlayer.State == GifPlayerState.Uninitialized || AnimatedGifPlayer.State == GifPlayerState.Loading)
+        if (AnimatedGifPlayer.State == GifPlayerState.Playing || AnimatedGifPlayer.State == GifPlayerState.Loading)
         {
             return;
         }

@@ -191,8 +191,12 @@ public class GridSeriasDataBase : MonoBehaviour {
 			}).setOnComplete(()=>{
 				desc = null;
 				LeanTween.delayedCall(1.0f,()=>{
-					downloadedimage.gameObject.SetActive (false);
-					undownloadimage.gameObject.SetActive (false);
+					if (downloadedimage != null) {
+						downloadedimage.gameObject.SetActive (false);
+					}
+					if (undownloadimage != null) {
+						undownloadimage.gameObject.SetActive (false);
+					}
 				});
 			});
 	}
@@ -202,8 +206,8 @@ public class GridSeriasDataBase : MonoBehaviour {
 	/// 停止下载动画
 	/// </summary>
 	public void StopDownloadAni(){
-		downloadedimage.gameObject.SetActive (false);
-		downloadedimage.GetComponent<Image> ().fillAmount = 0.0f;
+		undownloadimage.gameObject.SetActive (false);
+		undownloadimage.GetComponent<Image> ().fillAmount = 0.0f;
 		if (desc != null) {
 			LeanTween.cancel(desc.id);
 			desc = null;
@@ -231,7 +235,9 @@ public class GridSeriasDataBase : MonoBehaviour {
 			desc = null;
 			LeanTween.value (currentt, (0.0f), 0.5f)
 				.setOnUpdate ((float t,object o) => {
-					undownloadimage.fillAmount = t;
+					if (undownloadimage != null) {
+						undownloadimage.fillAmount = t;
+					}
 				}).setOnComplete(()=>{
 					desc = null;
 					//下载成功后文字先停留1秒再隐藏

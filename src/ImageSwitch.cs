@@ -23,8 +23,7 @@ public class ImageSwitch : MonoBehaviour
     {
         time += Time.deltaTime;
 
-        // Frames advance every 0.3 s. After the last sprite, index resets to 0 without being
-        // incremented, so sprite 0 is shown for two ticks.
+        // Frames advance every 0.3 s. After the last sprite, index wraps to 0.
         if (time > 0.3f)
         {
             if (index < spirteList.Length)
@@ -36,6 +35,7 @@ public class ImageSwitch : MonoBehaviour
             {
                 index = 0;
                 DrawSprite(index);
+                index++;
             }
 
             time = 0;

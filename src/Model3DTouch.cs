@@ -20,7 +20,7 @@ public class Model3DTouch : MonoBehaviour
     private float fingerSegmentY;
     private bool bLeft;
 
-    private float fingerActionSensitivity = Screen.width * .05f;
+    private float fingerActionSensitivity;
 
 
     private bool bDrag = false;
@@ -28,7 +28,7 @@ public class Model3DTouch : MonoBehaviour
 
     void Start()
     {
-
+        fingerActionSensitivity = Screen.width * .05f;
     }
 
     void Update()
@@ -43,7 +43,7 @@ public class Model3DTouch : MonoBehaviour
                 bDrag = false;
                 Ray ray = Camera.main.ScreenPointToRay(touch.position);
                 RaycastHit hitInfo;
-                if (Physics.Raycast(ray, out hitInfo, Camera.main.farClipPlane, (int)LayerInfo.Touch3DLayerMask))//3dobject 层，角色
+                if (Physics.Raycast(ray, out hitInfo, Camera.main.farClipPlane, (int)LayerInfo.Touch3DLayerMask) && hitInfo.transform == transform)//3dobject 层，角色
                 {
                     // The offset is the model's screen position minus the finger, so adding it
                     // back while moving keeps the grab point and the model does not jump under the

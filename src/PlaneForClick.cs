@@ -27,11 +27,12 @@ public class PlaneForClick : MonoBehaviour
     private float fingerSegmentY = 0.0f;
 
     //撩动屏么的敏感度
-    private float fingerActionSensitivity = Screen.width * 0.05f;
+    private float fingerActionSensitivity;
     bool bLeft = false;
     // Use this for initialization
     void Awake()
     {
+        fingerActionSensitivity = Screen.width * 0.05f;
         MessageDispatcher.AddListener(MessageCode.RESET_PLANE_CLICK, RESET_PLANE_CLICK);
         MessageDispatcher.AddListener(MessageCode.START_RECORD, START_RECORD);
     }

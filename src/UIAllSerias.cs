@@ -65,14 +65,18 @@ public class UIAllSerias : UIAnimation {
     public static void Close()
     {
         // Assumes instance is not null; calling Close twice throws.
+        GameObject closing = instance;
         UIManagerForExit.PopUI(instance);
         UIAllSerias script = instance.GetComponent<UIAllSerias>();
+        // instance is cleared now, so an Open during the slide-out loads a new copy, and the
+        // previous screen is then not opened as well.
+        instance = null;
         script.HideAnimationTopToBottom(()=>{
-            // instance is cleared only after the animation, so an Open during the slide-out reuses
-            // the object being destroyed.
-            GameObject.DestroyImmediate(instance);
-            instance = null;
-            OpenPreUI();
+            GameObject.DestroyImmediate(closing);
+            if (instance == null)
+            {
+                OpenPreUI();
+            }
         });
     }
 

@@ -229,8 +229,13 @@ public class UICameraing : MonoBehaviour
                  status == RecorderBaseBehaviour.Status.VideoStartError ||
                  status == RecorderBaseBehaviour.Status.VideoError))
         {
-            // Any error closes the loading view, returns to the ready panel and hides both result
-            // buttons.
+            // Any error stops the recording countdown, closes the loading view, returns to the
+            // ready panel and hides both result buttons.
+            if (descrCameraing != null)
+            {
+                LeanTween.cancel(descrCameraing.id);
+                descrCameraing = null;
+            }
             com.ootii.Messages.MessageDispatcher.SendMessage(MessageCode.LOADING_FINISH);
             ShowPanelReadyCamera();
             ShowCameraingViewOKDisable();
@@ -491,6 +496,8 @@ public class UICameraing : MonoBehaviour
                        imageScreenCapture.gameObject.transform.localRotation = Quaternion.identity;
                        cameraGO.SetActive(true);
                        imageScreenCapturePanel.gameObject.SetActive(false);
+                       Destroy(sprite);
+                       Destroy(texture);
                        descrCamera = null;
                    });
                 imageScreenCapture.gameObject.SetActive(false);

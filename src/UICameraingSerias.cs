@@ -18,6 +18,7 @@ public class UICameraingSerias : UIBase
     {
         if (curUICameraing != null)
         {
+            curUICameraing.database = database ?? curUICameraing.database;
             curUICameraing.gameObject.SetActive(false);
             LeanTween.delayedCall(delayshow,()=>{
                 curUICameraing.gameObject.SetActive(true);
@@ -348,7 +349,8 @@ public class UICameraingSerias : UIBase
         byte[] bytes = t.EncodeToPNG();
         string path = ConstSettings.GetPathRoot() + ConstSettings.PREFIX_PHOTO_TX + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + ConstSettings.EXT_PNG;
         File.WriteAllBytes(path, bytes);
-        Utils.ScaleTextureSquare(t, ConstSettings.MIPMAP_SIZE, path.Replace(ConstSettings.EXT_PNG, ConstSettings.EXT_JPG));
+        Destroy(Utils.ScaleTextureSquare(t, ConstSettings.MIPMAP_SIZE, path.Replace(ConstSettings.EXT_PNG, ConstSettings.EXT_JPG)));
+        Destroy(t);
         Hide();
         UIShareImage.Open(path, this.GetType().Name);
     }
@@ -427,6 +429,8 @@ public class UICameraingSerias : UIBase
                 imageScreenCapture.gameObject.transform.localRotation = Quaternion.identity;
                 cameraGO.SetActive(true);
                 imageScreenCapturePanel.gameObject.SetActive(false);
+                Destroy(s);
+                Destroy(t);
                 descrCamera = null;
             });
             imageScreenCapture.gameObject.SetActive(false);

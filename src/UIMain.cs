@@ -416,6 +416,8 @@ public class UIMain : MonoBehaviour {
                 imageScreenCapture.gameObject.transform.localRotation = Quaternion.identity;
                 cameraGO.SetActive(true);
                 imageScreenCapturePanel.gameObject.SetActive(false);
+                Destroy(spriteCapture);
+                Destroy(textureCapture);
                 descrCamera = null;
             });
             imageScreenCapture.gameObject.SetActive(false);

@@ -15,7 +15,7 @@ public class UIManagerForExit {
 
     public static bool PopUI(GameObject obj) {
         // Searches from the top, so the most recently pushed match is removed.
-        for(int i = listAllView.Count - 1; i > 0; i--) {
+        for(int i = listAllView.Count - 1; i >= 0; i--) {
             if(listAllView[i].Equals(obj)) {
                 listAllView.RemoveAt(i);
                 return true;

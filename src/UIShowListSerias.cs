@@ -376,11 +376,13 @@ public class UIShowListSerias : MonoBehaviour
 
 
 
+    LTDescr descPanelDown;
+
     public void MovePanelDown()
     {
         // The panel is deactivated only after the slide finishes, so it stays visible while
         // moving.
-        LeanTween.moveLocalY(panelGO, -800f, 0.5f).setOnComplete(()=>
+        descPanelDown = LeanTween.moveLocalY(panelGO, -800f, 0.5f).setOnComplete(()=>
         {
             uiShowList.SetActive(false);
             
@@ -388,6 +390,11 @@ public class UIShowListSerias : MonoBehaviour
     }
     public void MovePanelUp()
     {
+        // A slide down still running is cancelled, so it does not deactivate the reopened panel.
+        if (descPanelDown != null)
+        {
+            LeanTween.cancel(descPanelDown.id);
+        }
         // Activated first, which triggers OnEnable, then slid to -490.
         uiShowList.SetActive(true);
         LeanTween.moveLocalY(panelGO, -490f, 0.5f).setEaseOutBack();

@@ -203,16 +203,16 @@ public class UITurnRound : MonoBehaviour
 
         // The rotation in snap steps, rounded. With 4 items one step is 90 degrees, so 100 degrees
         // rounds to 1 step.
-        float indexAffect = (deltaEuler.z / (360 / listData.Count));
+        float indexAffect = (deltaEuler.z / (360f / listData.Count));
         indexAffect = Mathf.RoundToInt(indexAffect);
         // The wheel only moves to a new slot if the drag went past half a step. Otherwise it
         // springs back to beginEulerZ.
-        if (Mathf.Abs(deltaEuler.z) > 180 / listData.Count)
+        if (Mathf.Abs(deltaEuler.z) > 180f / listData.Count)
         {
             float endEulerZ = 0;
             // The angle is built from the stored beginEulerZ, not read back from the transform, so
             // every snap stays a whole multiple of the step.
-            endEulerZ = beginEulerZ + 360 / listData.Count * indexAffect;
+            endEulerZ = beginEulerZ + 360f / listData.Count * indexAffect;
             // Keeps the stored angle strictly between -360 and 360.
             if (Mathf.Abs(endEulerZ) >= 360)
             {
@@ -284,9 +284,10 @@ public class UITurnRound : MonoBehaviour
         foreach (var t in dictAvater.Values)
         {
             GameObject value = t;
-            // This needs an exact scale of one. If several avatars sit within the full-scale cone,
-            // the first one in dictionary order wins.
-            if (value.transform.localScale.Equals(Vector3.one))
+            // Only the avatar within half a step of refDir is selected; several may share the
+            // full-scale cone.
+            Vector2 dir = (value.GetComponent<RectTransform>().anchoredPosition - originPos).normalized;
+            if (dir.x * refDir.x + dir.y * refDir.y > Mathf.Cos(Mathf.PI / listData.Count))
             {
                 UGUIDragHandler.Get(value).onClick += OnTurntableClick;
                 UITurnRoundItem item = value.GetComponent<UITurnRoundItem>();

@@ -83,7 +83,8 @@ public class CaptureTests
     {
         using var host = new HostRun();
         string output = host.Run(ToCamera + "send UICameraingSerias ClickSwitchTakePhotoMode\ntree UICameraingSerias\n"
-            + "send UICameraingSerias ClickTakePhoto\nwait 1\ntree\n");
+            + "send UICameraingSerias ClickTakePhoto\nwait 1\ntree\nopen UIShowListSerias\nwait 1\nsend GridSeriasDataBase#1 BtnClick\nwait 3\n"
+            + "send UIShowListSerias BtnClickUse\nwait 1\nsend UICameraingSerias StartRecord\n");
 
         string mode = output.Substring(output.IndexOf("> tree UICameraingSerias"));
         Assert.Contains("BtnTakePhotoGO", mode);
@@ -93,7 +94,8 @@ public class CaptureTests
         Assert.Equal(new Vector2(200, 200), Size(Path.ChangeExtension(png, ".jpg")));
         string tree = output.Substring(output.LastIndexOf("> tree"));
         Assert.Contains("\nUIShareImage\n", tree);
-        Assert.DoesNotContain("UICameraingSerias", tree);
+        Assert.DoesNotContain("UICameraingSerias", tree.Substring(0, tree.IndexOf("> open")));
+        Assert.Contains("[TalkingData] event share: effect03开始拍摄", tree);
     }
 
     [Fact]

@@ -39,6 +39,17 @@ public class ChooseTests
     }
 
     [Fact]
+    public void MissingVideoIsNotSavedAndIsAskedForAgain()
+    {
+        string www = HostRun.CopyWww();
+        File.Delete(Path.Combine(www, "u3d", "AssetBundles", "Resources", "effect01.mp4"));
+        using var host = new HostRun(www);
+        string output = host.Run("wait 3\nsend GridSeriasDataBase#0 BtnClick\nwait 3\nsend GridSeriasDataBase#1 BtnClick\nwait 3\nsend GridSeriasDataBase#0 BtnClick\nwait 3\n");
+        Assert.False(File.Exists(Path.Combine(host.Data, "VideoCache", "effect01.mp4")));
+        Assert.Equal(3, output.Split("start download:http://assets.example/u3d/AssetBundles/Resources/effect01.mp4").Length);
+    }
+
+    [Fact]
     public void UseRefusesWithoutSelectionUncachedBundleOrVipForPaidEntries()
     {
         string data = Path.Combine(Path.GetTempPath(), "choose-" + Guid.NewGuid().ToString("N"));

@@ -112,6 +112,14 @@ public class EarlierScreensTests
         Assert.Equal(1, Count(tree, "bgGO"));
         Assert.Contains("bgGO\n    Text \"4\"", tree);
         Assert.Contains("  effect04\n    videoPlayer", At(output, "tree PlaneForClick"));
+
+        // Eight items 45 degrees apart: a one-step turn selects the new front one, not a neighbour.
+        using var eight = new HostRun();
+        string list = Path.Combine(eight.Data, "eight.json"), json = File.ReadAllText(Path.Combine(HostRun.Repo, "tests", "Game.Tests", "EarlierScreens.json"));
+        File.WriteAllText(list, json.Replace("}\n]", "},\n" + json.Substring(json.IndexOf("{ \"name\": \"effect01\"")).TrimStart()));
+        output = eight.Run("wait 3\nlistdata " + list + "\nopen UITurnRound\nwait 0.5\npointer " + a + " begindrag 360 300\npointer " + a + " drag 501 300 141 0\npointer "
+            + a + " enddrag 501 300\nwait 0.5\n");
+        Assert.Equal(new[] { "Selected:effect01", "Selected:effect04" }, output.Split('\n').Where(l => l.StartsWith("Selected:")).ToArray());
     }
 
     [Fact]

@@ -57,6 +57,10 @@ public class RulesTests : IDisposable
         Player.Step();
         Assert.Equal("已经打开:UILoading", GameObject.Find("UIMessageTimer/textParent").GetComponent<UnityEngine.UI.Text>().text);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<UILoading>());
+        var view = new GameObject("view");
+        UIManagerForExit.PushUI(view);
+        Assert.True(UIManagerForExit.PopUI(view));
+        Assert.DoesNotContain(view, UIManagerForExit.listAllView);
     }
 
     [Fact]
@@ -66,6 +70,7 @@ public class RulesTests : IDisposable
         Assert.True(DataAllSerias.ParseJsonData(config));
         Assert.Equal(new[] { "101", "201", "203" }, DataAllSerias.Instance.GetAllUnlockDataBase().ConvertAll(d => d.id));
         Assert.False(DataAllSerias.ParseJsonData("{\"release\":1,\"listAllSerias\":[]}"));
+        Assert.Equal(3, DataAllSerias.Instance.GetAllUnlockDataBase().Count);
     }
 
     [Fact]

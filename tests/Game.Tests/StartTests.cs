@@ -37,6 +37,28 @@ public class StartTests
     }
 
     [Fact]
+    public void ServedConfigWithoutVersionKeepsTheSavedOne()
+    {
+        string www = HostRun.CopyWww();
+        string saved = File.ReadAllText(Path.Combine(www, Config));
+        File.WriteAllText(Path.Combine(www, Config), "{\"release\":1}");
+        using var host = new HostRun(www);
+        File.WriteAllText(Path.Combine(host.Data, "config.txt"), saved);
+        Assert.Contains("初始化失败", host.Run("wait 3\ntree UIMessage\n"));
+        Assert.Equal(saved, File.ReadAllText(Path.Combine(host.Data, "config.txt")));
+    }
+
+    [Fact]
+    public void MissingIconIsNotCached()
+    {
+        string www = HostRun.CopyWww();
+        File.Delete(Path.Combine(www, "u3d", "AssetBundles", "Resources", "icons", "effect01.png"));
+        using var host = new HostRun(www);
+        host.Run("wait 3\n");
+        Assert.Single(Directory.GetFiles(Path.Combine(host.Data, "ImageCache")));
+    }
+
+    [Fact]
     public void NoConfigAsksToRetryOrQuit()
     {
         string www = HostRun.CopyWww();
