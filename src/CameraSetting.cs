@@ -91,7 +91,7 @@ public class CameraSetting : MonoBehaviour
             gameObject.transform.localScale = new Vector3(t.width * -1, t.height * (t.videoVerticallyMirrored ? 1 : -1), 1f);
             // Field of view is 2·atan(half height / distance) in degrees, less 1. For a height of
             // 720 at z = 360, atan(1) = 45°, giving 89°.
-            gameObject.GetComponentInParent<Camera>().fieldOfView = Mathf.Atan(t.height / 2f / gameObject.transform.localPosition.z) * 57.29578f * 2f - 1;
+            gameObject.GetComponentInParent<Camera>().fieldOfView = Mathf.Atan(t.height / 2f / gameObject.transform.localPosition.z) * Mathf.Rad2Deg * 2f - 1;
             // Turns the quad by the rotation the frames report, about its forward axis, less the
             // turn already applied.
             gameObject.transform.localRotation *= Quaternion.AngleAxis(t.videoRotationAngle - appliedRotationAngle, Vector3.forward);

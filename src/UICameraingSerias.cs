@@ -285,7 +285,7 @@ public class UICameraingSerias : UIBase
             LeanTween.delayedCall(1f, () => {
                 MessageDispatcher.SendMessage(MessageCode.LOADING_FINISH, 0f);
             });
-        }else if ((int)status == (512+2) || (int)status == (1024+1) || (int)status == (4096) || (int)status == (2048) ){
+        }else if (status == RecorderBaseBehaviour.Status.InitError || status == RecorderBaseBehaviour.Status.VideoStartError || status == RecorderBaseBehaviour.Status.NotSupport || status == RecorderBaseBehaviour.Status.VideoError ){
             UIMessage.OpenUI("保存失败 code:"+ status+" MSG:"+msg);
             MessageDispatcher.SendMessage(MessageCode.LOADING_FINISH, 0f);
         }
