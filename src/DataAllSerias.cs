@@ -72,7 +72,7 @@ public class DataAllSerias
                 return false;
             }
 
-            if (data != null && data.version == null)
+            if (data.version == null)
             {
                 return false;
             }

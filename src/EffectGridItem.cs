@@ -59,7 +59,7 @@ public class EffectGridItem : MonoBehaviour
 
     private void CheckDownLoad()
     {
-        if (!(configdata == null))
+        if (configdata != null)
         {
             bool bDownLoaded = AssetBundles.AssetBundleManager.CheckAssetBundleCached(configdata.assetbundleName);
             if (bDownLoaded)

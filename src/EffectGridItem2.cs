@@ -158,7 +158,7 @@ public class EffectGridItem2 : MonoBehaviour {
 		// This is a simulated progress bar. The fill drops from 1 to 0.05 over 10 seconds and then
 		// holds until DownLoadFinish drains it. If it runs out first, the overlay hides itself
 		// after a further second.
-		desc = LeanTween.value ((1.0f), (0.05f), 10.0f)
+		desc = LeanTween.value (1.0f, 0.05f, 10.0f)
 			.setOnUpdate ((float t,object o) => {
 				Image fillimage = undownloadimage.GetComponent<Image> ();
 				if (fillimage != null) {
@@ -207,7 +207,7 @@ public class EffectGridItem2 : MonoBehaviour {
 			desc = null;
 			// The fill drains from its current value to 0 in 0.5 seconds. For example, a fill of
 			// 0.4 empties at about 0.8 per second.
-			LeanTween.value (currentt, (0.0f), 0.5f)
+			LeanTween.value (currentt, 0.0f, 0.5f)
 				.setOnUpdate ((float t,object o) => {
 					if (undownloadimage != null) {
 						undownloadimage.fillAmount = t;

@@ -94,7 +94,7 @@ public class EffectManager
         if (prefab)
         {
             DestroyCurrentEffect();
-            GameObject go = Object.Instantiate(prefab) as GameObject;
+            GameObject go = Object.Instantiate(prefab);
 
 
             EffectVideoTemplateMono videoTemplateMono = go.GetComponent<EffectVideoTemplateMono>();

@@ -80,7 +80,7 @@ public class EffectVideoTemplateMono : MonoBehaviour
 
         if (videoPlayer != null && videoPlayer.Duration() > 0)
         {
-            float ret = (float)videoPlayer.CurPosition() / (float)videoPlayer.Duration();
+            float ret = videoPlayer.CurPosition() / videoPlayer.Duration();
             MessageDispatcher.SendMessageData(MessageCode.VIDEO_PLAY_DURATION, ret);
         }
 

@@ -182,7 +182,7 @@ public class GridSeriasDataBase : MonoBehaviour {
 		}
 		// Simulated progress: the fill goes from 1 to 0.05 over 10 seconds and waits there for
 		// DownLoadFinish.
-		desc = LeanTween.value ((1.0f), (0.05f), 10.0f)
+		desc = LeanTween.value (1.0f, 0.05f, 10.0f)
 			.setOnUpdate ((float t,object o) => {
 				Image fillimage = undownloadimage.GetComponent<Image> ();
 				if (fillimage != null) {
@@ -233,7 +233,7 @@ public class GridSeriasDataBase : MonoBehaviour {
 			float currentt = undownloadimage.fillAmount;
 			LeanTween.cancel(desc.id);
 			desc = null;
-			LeanTween.value (currentt, (0.0f), 0.5f)
+			LeanTween.value (currentt, 0.0f, 0.5f)
 				.setOnUpdate ((float t,object o) => {
 					if (undownloadimage != null) {
 						undownloadimage.fillAmount = t;

@@ -43,7 +43,7 @@ public class Model3DTouch : MonoBehaviour
                 bDrag = false;
                 Ray ray = Camera.main.ScreenPointToRay(touch.position);
                 RaycastHit hitInfo;
-                if (Physics.Raycast(ray, out hitInfo, Camera.main.farClipPlane, (int)LayerInfo.Touch3DLayerMask) && hitInfo.transform == transform)//3dobject 层，角色
+                if (Physics.Raycast(ray, out hitInfo, Camera.main.farClipPlane, LayerInfo.Touch3DLayerMask) && hitInfo.transform == transform)//3dobject 层，角色
                 {
                     // The offset is the model's screen position minus the finger, so adding it
                     // back while moving keeps the grab point and the model does not jump under the
@@ -67,7 +67,7 @@ public class Model3DTouch : MonoBehaviour
                     Ray ray = Camera.main.ScreenPointToRay(touch.position + offset);
                     RaycastHit hitInfo;
 
-                    if (Physics.Raycast(ray, out hitInfo, Camera.main.farClipPlane, (int)LayerInfo.TouchPlaneMask))//水平面
+                    if (Physics.Raycast(ray, out hitInfo, Camera.main.farClipPlane, LayerInfo.TouchPlaneMask))//水平面
                     {
                         // If the ray misses the plane, the model stays where it was.
                         transform.position = hitInfo.point;
@@ -114,7 +114,7 @@ public class Model3DTouch : MonoBehaviour
         Ray ray = Camera.main.ScreenPointToRay(eventData.position + offset);
         RaycastHit hitInfo;
 
-        if (Physics.Raycast(ray, out hitInfo, Camera.main.farClipPlane, (int)LayerInfo.TouchPlaneMask))//水平面，3d模型移动碰撞
+        if (Physics.Raycast(ray, out hitInfo, Camera.main.farClipPlane, LayerInfo.TouchPlaneMask))//水平面，3d模型移动碰撞
         {
             transform.position = hitInfo.point;
         }

@@ -66,7 +66,7 @@ public class PlaneForClick : MonoBehaviour
         RaycastHit hit;//RaycastHit是追踪返回的是一个struct结构体,只能存储值,不能和GO一样可以被销毁
 
         //TouchPlaneMask
-        if (Physics.Raycast(ray, out hit, Camera.main.farClipPlane, (int)LayerInfo.TouchPlaneMask))
+        if (Physics.Raycast(ray, out hit, Camera.main.farClipPlane, LayerInfo.TouchPlaneMask))
         {
             if (EffectManager.Instance.CurEffectGO != null)
             {

@@ -36,7 +36,7 @@ public class PlaneReset : MonoBehaviour {
         Transform mainCamTransform = Camera.main.transform.Find("RealityPlane");
         ray = new Ray(mainCamTransform.position, mainCamTransform.up);
         RaycastHit hit;
-        if(Physics.Raycast(ray,out hit, Camera.main.farClipPlane, (int)LayerInfo.PlaneSphereMask))
+        if(Physics.Raycast(ray,out hit, Camera.main.farClipPlane, LayerInfo.PlaneSphereMask))
         {
             transform.position = hit.point;
             transform.LookAt(Camera.main.transform);

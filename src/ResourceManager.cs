@@ -23,7 +23,7 @@ public class ResourceManager
         GameObject prefab = Resources.Load(path) as GameObject;
         if (prefab != null)
         {
-            ret = GameObject.Instantiate(prefab) as GameObject;
+            ret = GameObject.Instantiate(prefab);
             Utils.RemoveNameClone(ret);
             if (parent != null)
             {

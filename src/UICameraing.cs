@@ -378,7 +378,7 @@ public class UICameraing : MonoBehaviour
             EffectManager.Instance.DestroyCurrentEffect();
             return;
         }
-        var arrEffects = (EffectManager.Instance.GetEffectList());
+        var arrEffects = EffectManager.Instance.GetEffectList();
         var path = arrEffects[index].path;
 
         EffectManager.Instance.LoadEffectGameObject(path, GameObject.Find("PlaneForClick"));
