@@ -13,14 +13,7 @@ public class CameraTrack1 : MonoBehaviour
     protected void Start()
     {
         Input.gyro.enabled = true;
-
-        Vector3 gravity = Input.gyro.gravity;
-        Vector3 rotationRate = Input.gyro.rotationRate;
-        Vector3 rotationRateUnbiased = Input.gyro.rotationRateUnbiased;
         Input.gyro.updateInterval = 0.1f;
-
-        Vector3 userAcceleration = Input.gyro.userAcceleration;
-
     }
 
     protected void Update()

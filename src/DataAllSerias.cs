@@ -221,7 +221,6 @@ public class DataSerias
 
     public DataBase GetVipDataBaseRandom()
     {
-        DataBase requestdata = null;
         List<DataBase> list = new List<DataBase>();
         foreach (DataBase b in listDataBase)
         {
@@ -236,7 +235,6 @@ public class DataSerias
             return listDataBase[0];
         }
 
-        requestdata = list[Random.Range(0, list.Count)];
-        return requestdata;
+        return list[Random.Range(0, list.Count)];
     }
 }

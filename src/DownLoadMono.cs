@@ -79,8 +79,7 @@ public class DownLoadMono : MonoBehaviour
 
     public bool FileExist()
     {
-        bool result = File.Exists(fileFullPath);
-        return result;
+        return File.Exists(fileFullPath);
     }
 
     public void StartDownLoad()

@@ -160,8 +160,7 @@ public class EffectManager
         LoadedAssetBundle bundle = AssetBundleManager.GetLoadedAssetBundle(uibundle, out message);
         if (bundle != null)
         {
-            Sprite target = bundle.m_AssetBundle.LoadAsset<Sprite>(assetName);
-            return target;
+            return bundle.m_AssetBundle.LoadAsset<Sprite>(assetName);
         }
         return null;
     }

@@ -83,11 +83,9 @@ public class FileGridItem : MonoBehaviour
 		fs.Close ();
 		fs.Dispose ();
 		fs = null;
-		int width = 1;
-		int height = 1;
 		// The 1x1 size is only a placeholder, because LoadImage resizes the texture to the decoded
 		// image.
-		Texture2D texture = new Texture2D (width, height);
+		Texture2D texture = new Texture2D (1, 1);
 		texture.LoadImage (bytes);
 		rawImage.texture = texture;
 		ScaleToFitX_TO_Y(rawImage.transform, texture.width, texture.height);

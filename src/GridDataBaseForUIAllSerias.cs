@@ -175,8 +175,7 @@ public class GridDataBaseForUIAllSerias : MonoBehaviour {
 		string filename = message.Data as string;
 		DownLoadMono download = message.Sender as DownLoadMono;
 		// The sender check ignores the same message when it does not come from a DownLoadMono.
-		bool b = giffilename.Equals (filename);
-		if (b && download != null) {
+		if (giffilename.Equals (filename) && download != null) {
 			PlayGifInPersistpath ();
 		}
 	}

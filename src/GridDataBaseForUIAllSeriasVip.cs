@@ -21,8 +21,7 @@ public class GridDataBaseForUIAllSeriasVip : MonoBehaviour {
 	private void DOWNLOAD_FILE_SUCC(IMessage message){
 		string filename = message.Data as string;
 		DownLoadMono download = message.Sender as DownLoadMono;
-		bool b = this.filename.Equals (filename);
-		if (b && download != null) {
+		if (this.filename.Equals (filename) && download != null) {
 			RefreshUI ();
 		}
 

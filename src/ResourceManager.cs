@@ -10,8 +10,7 @@ public class ResourceManager
 
     public static GameObject LoadPrefab(string path)
     {
-        GameObject prefab = Resources.Load(path) as GameObject;
-        return prefab;
+        return Resources.Load(path) as GameObject;
     }
 
     public static GameObject Load(string path, GameObject parent = null)

@@ -258,8 +258,7 @@ public class UICameraing : MonoBehaviour
             TransparentMat = new Material(shader);
 
             // 读取水印资源.
-            Texture2D newMask = Resources.Load("watermask") as Texture2D;
-            maskTexture = newMask;
+            maskTexture = Resources.Load("watermask") as Texture2D;
             
         }
         return maskTexture;

@@ -298,8 +298,7 @@ public class UICameraingSerias : UIBase
         if (maskTexture == null) {
             Shader shader = Shader.Find("Unlit/Transparent");
             TransparentMat = new Material(shader);
-            Texture2D gt = Resources.Load("watermask") as Texture2D;
-            maskTexture = gt;
+            maskTexture = Resources.Load("watermask") as Texture2D;
         }
         return maskTexture;
     }

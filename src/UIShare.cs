@@ -50,10 +50,6 @@ public class UIShare : UIBase
 
 
         GameObject go = ResourceManager.Load("UIShare");
-        if (go)
-        {
-            UIShare shareMod = go.GetComponent<UIShare>();
-        }
         UIManagerForExit.PushUI(go);
     }
 

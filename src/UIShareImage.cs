@@ -114,14 +114,10 @@ public class UIShareImage : UIBase
     private void LoadFileFromLocal()
     {
         double startTime = Time.time;
-        var jpgfilepath = filefullpath;
-        var bytes = File.ReadAllBytes(jpgfilepath);
+        var bytes = File.ReadAllBytes(filefullpath);
         // This 1x1 texture is only a holder. LoadImage replaces its size and format with those of
         // the decoded image.
-        var width = 1;
-        var height = 1;
-
-        Texture2D tex = new Texture2D(width, height, TextureFormat.RGB565, false);
+        Texture2D tex = new Texture2D(1, 1, TextureFormat.RGB565, false);
         tex.LoadImage(bytes);
 
         Debug.Log("IO加载用时 len :" + tex.GetRawTextureData().Length);

@@ -209,10 +209,9 @@ public class UITurnRound : MonoBehaviour
         // springs back to beginEulerZ.
         if (Mathf.Abs(deltaEuler.z) > 180f / listData.Count)
         {
-            float endEulerZ = 0;
             // The angle is built from the stored beginEulerZ, not read back from the transform, so
             // every snap stays a whole multiple of the step.
-            endEulerZ = beginEulerZ + 360f / listData.Count * indexAffect;
+            float endEulerZ = beginEulerZ + 360f / listData.Count * indexAffect;
             // Keeps the stored angle strictly between -360 and 360.
             if (Mathf.Abs(endEulerZ) >= 360)
             {
@@ -281,9 +280,8 @@ public class UITurnRound : MonoBehaviour
 
     GameObject CheckCurrentSelect()
     {
-        foreach (var t in dictAvater.Values)
+        foreach (GameObject value in dictAvater.Values)
         {
-            GameObject value = t;
             // Only the avatar within half a step of refDir is selected; several may share the
             // full-scale cone.
             Vector2 dir = (value.GetComponent<RectTransform>().anchoredPosition - originPos).normalized;
@@ -302,9 +300,8 @@ public class UITurnRound : MonoBehaviour
     }
     void ClearClickEvent()
     {
-        foreach (var t in dictAvater.Values)
+        foreach (GameObject value in dictAvater.Values)
         {
-            GameObject value = t;
             UGUIDragHandler.Get(value).onClick -= OnTurntableClick;
             UITurnRoundItem item = value.GetComponent<UITurnRoundItem>();
             item.isCurSelected = false;
