@@ -28,7 +28,7 @@ public class CameraSetting : MonoBehaviour
 
 
 
-    private WebCamTexture t;
+    private WebCamTexture webCamTexture;
 
     private WebCamDevice[] mWebCamDevices;
 
@@ -51,8 +51,8 @@ public class CameraSetting : MonoBehaviour
     IEnumerator initWebCamera()
     {
 
-        // Waits for the camera permission prompt. If it is refused, no texture is made, t stays
-        // null, and the stop, pause and start methods do nothing.
+        // Waits for the camera permission prompt. If it is refused, no texture is made,
+        // webCamTexture stays null, and the stop, pause and start methods do nothing.
         yield return Application.RequestUserAuthorization(UserAuthorization.WebCam);
 
         if (Application.HasUserAuthorization(UserAuthorization.WebCam))
@@ -62,17 +62,17 @@ public class CameraSetting : MonoBehaviour
 
             // Camertype is an index into WebCamTexture.devices, so it must be below the number of
             // cameras on the device.
-            string imageurl = mWebCamDevices[Camertype].name;
+            string deviceName = mWebCamDevices[Camertype].name;
 
 
-            t = new WebCamTexture(imageurl);
-            t.requestedFPS = CamerFPS;
-            t.requestedHeight = CamerHeight;
-            t.requestedWidth = CamerWidth;
+            webCamTexture = new WebCamTexture(deviceName);
+            webCamTexture.requestedFPS = CamerFPS;
+            webCamTexture.requestedHeight = CamerHeight;
+            webCamTexture.requestedWidth = CamerWidth;
 
-            GetComponent<MeshRenderer>().material.mainTexture = t;
+            GetComponent<MeshRenderer>().material.mainTexture = webCamTexture;
 
-            t.Play();
+            webCamTexture.Play();
 
         }
 
@@ -84,19 +84,19 @@ public class CameraSetting : MonoBehaviour
 
         // Runs once the texture reports a real size above 200 pixels. It then switches itself off,
         // and StartWebCamera turns it back on.
-        if (isNeedSetCamera && t != null && t.width > 200 && t.height > 200)
+        if (isNeedSetCamera && webCamTexture != null && webCamTexture.width > 200 && webCamTexture.height > 200)
         { 
             // Scales the quad to the frame's pixel size. Negative x mirrors it; y is flipped
             // unless the frame is already vertically mirrored.
-            gameObject.transform.localScale = new Vector3(t.width * -1, t.height * (t.videoVerticallyMirrored ? 1 : -1), 1f);
+            gameObject.transform.localScale = new Vector3(webCamTexture.width * -1, webCamTexture.height * (webCamTexture.videoVerticallyMirrored ? 1 : -1), 1f);
             // Field of view is 2·atan(half height / distance) in degrees, less 1. For a height of
             // 720 at z = 360, atan(1) = 45°, giving 89°.
-            gameObject.GetComponentInParent<Camera>().fieldOfView = Mathf.Atan(t.height / 2f / gameObject.transform.localPosition.z) * Mathf.Rad2Deg * 2f - 1;
+            gameObject.GetComponentInParent<Camera>().fieldOfView = Mathf.Atan(webCamTexture.height / 2f / gameObject.transform.localPosition.z) * Mathf.Rad2Deg * 2f - 1;
             // Turns the quad by the rotation the frames report, about its forward axis, less the
             // turn already applied.
-            gameObject.transform.localRotation *= Quaternion.AngleAxis(t.videoRotationAngle - appliedRotationAngle, Vector3.forward);
-            appliedRotationAngle = t.videoRotationAngle;
-            isNeedSetCamera = t.width < 200 && t.height < 200;
+            gameObject.transform.localRotation *= Quaternion.AngleAxis(webCamTexture.videoRotationAngle - appliedRotationAngle, Vector3.forward);
+            appliedRotationAngle = webCamTexture.videoRotationAngle;
+            isNeedSetCamera = webCamTexture.width < 200 && webCamTexture.height < 200;
         }
 
     }
@@ -105,10 +105,10 @@ public class CameraSetting : MonoBehaviour
     public void StopWebCamera()
     {
 
-        if (t != null)
+        if (webCamTexture != null)
         {
 
-            t.Stop();
+            webCamTexture.Stop();
 
         }
 
@@ -117,13 +117,13 @@ public class CameraSetting : MonoBehaviour
     public void PauseWebCamera()
     {
 
-        if (t != null)
+        if (webCamTexture != null)
         {
 
-            if (t.isPlaying)
+            if (webCamTexture.isPlaying)
             {
 
-                t.Pause();
+                webCamTexture.Pause();
             }
 
 
@@ -137,10 +137,10 @@ public class CameraSetting : MonoBehaviour
     public void StartWebCamera()
     {
 
-        if (t != null)
+        if (webCamTexture != null)
         {
 
-            t.Play();
+            webCamTexture.Play();
 
             isNeedSetCamera = true;
 

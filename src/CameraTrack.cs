@@ -14,7 +14,7 @@ public class CameraTrack : MonoBehaviour {
 	/// Set in Start from SystemInfo.supportsGyroscope. Without a gyroscope, Update leaves the
 	/// rotation alone.
 	/// </summary>
-	bool gyinfo = false;
+	bool supportsGyro = false;
 
 	Quaternion orgiQuaternion;
 
@@ -46,7 +46,7 @@ public class CameraTrack : MonoBehaviour {
     // Use this for initialization
     void Start()
     {
-        gyinfo = SystemInfo.supportsGyroscope;
+        supportsGyro = SystemInfo.supportsGyroscope;
 
 
 
@@ -63,7 +63,7 @@ public class CameraTrack : MonoBehaviour {
 	// Update is called once per frame
 	void Update ()
 	{
-		if (gyinfo) {
+		if (supportsGyro) {
 
 			Vector3 orgiEuler = orgiQuaternion.eulerAngles;
 			// Tilts the converted attitude by 75° about x, then subtracts the yaw saved at the

@@ -109,8 +109,7 @@ public class EffectGridItem2 : MonoBehaviour {
 		string uiname = configdata.uiName;
 		string downloadfilename = message.Data as string;
 		// Only the part before the first dot is compared, case-insensitively. For example
-		// "Fire.Ab.zip" matches the uiName "fire.ab"... no, it gives "Fire", so it matches a
-		// uiName of "fire".
+		// "Fire.Ab.zip" gives "Fire", so it matches a uiName of "fire".
 		string[] sArray = downloadfilename.Split (new char[]{ '.' });
 		string downloadname = sArray[0];
 		if (uiname.ToLower().Equals(downloadname.ToLower ())) {

@@ -81,12 +81,12 @@ public class GameMain
 
     void LoadConfigFromServer()
     {
-        ConfigFileLoader p = gamemainObj.GetComponent<ConfigFileLoader>();
-        if (p != null)
+        ConfigFileLoader oldLoader = gamemainObj.GetComponent<ConfigFileLoader>();
+        if (oldLoader != null)
         {
             // DestroyImmediate is used because Destroy waits until the end of the frame, which
             // would leave the old loader on the object beside the new one.
-            GameObject.DestroyImmediate(gamemainObj.GetComponent<ConfigFileLoader>());
+            GameObject.DestroyImmediate(oldLoader);
         }
 
         ConfigFileLoader configFileLoader = gamemainObj.AddComponent<ConfigFileLoader>();
@@ -101,10 +101,10 @@ public class GameMain
     public void FinishLoaded()
     {
 
-        LoadAssets p = gamemainObj.GetComponent<LoadAssets>();
-        if (p != null)
+        LoadAssets oldLoadAssets = gamemainObj.GetComponent<LoadAssets>();
+        if (oldLoadAssets != null)
         {
-            GameObject.DestroyImmediate(gamemainObj.GetComponent<LoadAssets>());
+            GameObject.DestroyImmediate(oldLoadAssets);
         }
 
         loadAssetComponent = gamemainObj.AddComponent<LoadAssets>();

@@ -61,7 +61,7 @@ public class PlaneForClick : MonoBehaviour
             return;
         }
         transform.position = orginalPosition;
-        test();
+        LiftByPrefabOffset();
         Ray ray = Camera.main.ScreenPointToRay(data.position);//相当于Roy.Roy(Camera.main.transform.position,data.position)
         RaycastHit hit;//RaycastHit是追踪返回的是一个struct结构体,只能存储值,不能和GO一样可以被销毁
 
@@ -105,7 +105,7 @@ public class PlaneForClick : MonoBehaviour
     /// <summary>
     /// 测试特效位置
     /// </summary>
-    void test()
+    void LiftByPrefabOffset()
     {
         var prefab = EffectManager.Instance.CurPrefab;
         if(prefab)

@@ -15,8 +15,8 @@ public class UIAllSerias : UIAnimation {
     /// Callback run after Close to reopen the previous screen; each Open overwrites it.
     /// </summary>
     private static System.Action preUIOpenAction = null;
-    private List<DataBase> listDataSerias = new List<DataBase>();
-    private List<GridDataBaseForUIAllSerias> listFileGridItem = new List<GridDataBaseForUIAllSerias>();
+    private List<DataBase> listDataBase = new List<DataBase>();
+    private List<GridDataBaseForUIAllSerias> listGridItem = new List<GridDataBaseForUIAllSerias>();
     private DataSerias curSelectedDataSerias;
     public GameObject parentGridGO;
     public Scrollbar bar;
@@ -172,16 +172,16 @@ public class UIAllSerias : UIAnimation {
     /// </summary>
     private void ReloadDataSerias()
     {
-        if (listFileGridItem != null)
+        if (listGridItem != null)
         {
             // 删除老的
-            for (int i = 0; i < listFileGridItem.Count; i++)
+            for (int i = 0; i < listGridItem.Count; i++)
             {
                 // DestroyImmediate removes old tiles this frame so the grid layout does not count
                 // them with the new ones.
-                GameObject.DestroyImmediate(listFileGridItem[i].gameObject);
+                GameObject.DestroyImmediate(listGridItem[i].gameObject);
             }
-            listFileGridItem.Clear();
+            listGridItem.Clear();
         }
 
         if (vipGridGO != null)
@@ -191,19 +191,19 @@ public class UIAllSerias : UIAnimation {
         }
 
 
-        listDataSerias = curSelectedDataSerias.listDataBase;
+        listDataBase = curSelectedDataSerias.listDataBase;
 
         // 添加新的
-        GameObject obj_fileGridItem = ResourceManager.LoadPrefab("GridDataBaseForUIAllSerias");
-        foreach (DataBase data in listDataSerias)
+        GameObject obj_gridItem = ResourceManager.LoadPrefab("GridDataBaseForUIAllSerias");
+        foreach (DataBase data in listDataBase)
         {
             // Free items always show; paid items only for VIP users.
             if (!data.bpay || UserInfo.IsVip())
             {
-                GameObject obj = GameObject.Instantiate(obj_fileGridItem);
+                GameObject obj = GameObject.Instantiate(obj_gridItem);
                 Utils.RemoveNameClone(obj);
-                GridDataBaseForUIAllSerias griditem = AddOneFileItem(obj, data);
-                listFileGridItem.Add(griditem);
+                GridDataBaseForUIAllSerias griditem = AddOneGridItem(obj, data);
+                listGridItem.Add(griditem);
             }
         }
 
@@ -234,7 +234,7 @@ public class UIAllSerias : UIAnimation {
     /// </summary>
     /// <returns>The one file item.</returns>
     /// <param name="o">O.</param>
-    private GridDataBaseForUIAllSerias AddOneFileItem(GameObject o, DataBase database)
+    private GridDataBaseForUIAllSerias AddOneGridItem(GameObject o, DataBase database)
     {
         GridDataBaseForUIAllSerias grid = o.GetComponent<GridDataBaseForUIAllSerias>();
         grid.dataBase = database;

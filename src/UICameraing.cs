@@ -45,8 +45,8 @@ public class UICameraing : MonoBehaviour
 
     void Awake()
     {
-        var scanner = FindObjectOfType<EasyARBehaviour>();
-        scanner.Initialize();
+        var easyar = FindObjectOfType<EasyARBehaviour>();
+        easyar.Initialize();
         if (ARBuilder.Instance.RecorderBehaviour)
         {
             // The recorder may be absent; then there is no status or frame callback and no

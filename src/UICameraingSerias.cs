@@ -343,13 +343,13 @@ public class UICameraingSerias : UIBase
     {
         GameObject go = GameObject.Find("EasyAR_Startup/ARCamera/RenderCamera");
 
-        Camera c = go.GetComponent<Camera>();
-        Texture2D t = CaptureCamera(c, new Rect(0, 0, Screen.width, Screen.height));
-        byte[] bytes = t.EncodeToPNG();
+        Camera camera = go.GetComponent<Camera>();
+        Texture2D texture = CaptureCamera(camera, new Rect(0, 0, Screen.width, Screen.height));
+        byte[] bytes = texture.EncodeToPNG();
         string path = ConstSettings.GetPathRoot() + ConstSettings.PREFIX_PHOTO_TX + DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + ConstSettings.EXT_PNG;
         File.WriteAllBytes(path, bytes);
-        Destroy(Utils.ScaleTextureSquare(t, ConstSettings.MIPMAP_SIZE, path.Replace(ConstSettings.EXT_PNG, ConstSettings.EXT_JPG)));
-        Destroy(t);
+        Destroy(Utils.ScaleTextureSquare(texture, ConstSettings.MIPMAP_SIZE, path.Replace(ConstSettings.EXT_PNG, ConstSettings.EXT_JPG)));
+        Destroy(texture);
         Hide();
         UIShareImage.Open(path, this.GetType().Name);
     }
@@ -409,12 +409,12 @@ public class UICameraingSerias : UIBase
             return;
         }
         GameObject cameraGO = GameObject.Find("EasyAR_Startup/ARCamera/RenderCamera");
-        Camera c = cameraGO.GetComponent<Camera>();
-        Texture2D t = CaptureCamera(c, new Rect(0, 0, Screen.width, Screen.height));
+        Camera camera = cameraGO.GetComponent<Camera>();
+        Texture2D texture = CaptureCamera(camera, new Rect(0, 0, Screen.width, Screen.height));
 
-        Sprite s = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
-        imageScreenCapture.sprite = s;
-        imageScreenCapture.overrideSprite = s;
+        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
+        imageScreenCapture.sprite = sprite;
+        imageScreenCapture.overrideSprite = sprite;
         imageScreenCapture.color = Color.white;
         imageScreenCapture.gameObject.SetActive(true);
         imageScreenCapturePanel.gameObject.SetActive(true);
@@ -428,8 +428,8 @@ public class UICameraingSerias : UIBase
                 imageScreenCapture.gameObject.transform.localRotation = Quaternion.identity;
                 cameraGO.SetActive(true);
                 imageScreenCapturePanel.gameObject.SetActive(false);
-                Destroy(s);
-                Destroy(t);
+                Destroy(sprite);
+                Destroy(texture);
                 descrCamera = null;
             });
             imageScreenCapture.gameObject.SetActive(false);

@@ -38,14 +38,14 @@ public class UIOpenFolder : UIAnimation
         FileInfo[] fileinfos_mp4 = Utils.GetFiles(ConstSettings.GetPathRoot(), ConstSettings.PREFIX_VIDEO_FILE + "*.mp4");
         // Photos are found by the photo prefix and the .png extension, so other image files in the
         // folder are not listed.
-        FileInfo[] fileinfos_jpg = Utils.GetFiles(ConstSettings.GetPathRoot(), ConstSettings.PREFIX_PHOTO_TX + "*.png");
+        FileInfo[] fileinfos_png = Utils.GetFiles(ConstSettings.GetPathRoot(), ConstSettings.PREFIX_PHOTO_TX + "*.png");
       
   
         // Videos and photos are merged before sorting, so the grid interleaves them by write time
         // instead of grouping them by type.
         List<FileInfo> bothList = new List<FileInfo>();
         bothList.AddRange(fileinfos_mp4); // 视频和照片一并加进来 排序
-        bothList.AddRange(fileinfos_jpg); // 视频和照片一并加进来 排序
+        bothList.AddRange(fileinfos_png); // 视频和照片一并加进来 排序
         FileInfo[] fileinfos = bothList.ToArray();
 
         Utils.SortByLastWriteTime(fileinfos);
@@ -69,14 +69,14 @@ public class UIOpenFolder : UIAnimation
 
         // DEL_FILE_ITEM carries the grid item itself, while DEL_FILE_ITEM_FROM_UISHARE carries a
         // file path. Both listeners are removed in OnDestroy.
-        MessageDispatcher.AddListener(MessageCode.DEL_FILE_ITEM, MessageHandler);
+        MessageDispatcher.AddListener(MessageCode.DEL_FILE_ITEM, DEL_FILE_ITEM);
         MessageDispatcher.AddListener(MessageCode.DEL_FILE_ITEM_FROM_UISHARE, DEL_FILE_ITEM_FROM_UISHARE);
     }
 
 
     private void OnDestroy()
     {
-        MessageDispatcher.RemoveListener(MessageCode.DEL_FILE_ITEM, MessageHandler);
+        MessageDispatcher.RemoveListener(MessageCode.DEL_FILE_ITEM, DEL_FILE_ITEM);
         MessageDispatcher.RemoveListener(MessageCode.DEL_FILE_ITEM_FROM_UISHARE, DEL_FILE_ITEM_FROM_UISHARE);
 
         // Pairs with VIDEO_PAUSE in Start, so the paused video resumes only when the gallery is
@@ -137,7 +137,7 @@ public class UIOpenFolder : UIAnimation
 
     }
 
-    public void MessageHandler(com.ootii.Messages.IMessage rMessage)
+    public void DEL_FILE_ITEM(com.ootii.Messages.IMessage rMessage)
     { 
         var item = rMessage.Data as FileGridItem;
         if (item != null) listFileGridItem.Remove(item);

@@ -186,11 +186,11 @@ public class UIShowListSerias : MonoBehaviour
     void ReloadData(DataBase databaseSelected = null)
     {
         //记录当前选中的name;
-        DataBase curDataBaseName = null;
+        DataBase curSelectedDataBase = null;
 
         if (curSelectedItem != null)
         {
-            curDataBaseName = curSelectedItem.dataBase;
+            curSelectedDataBase = curSelectedItem.dataBase;
         }
 
 
@@ -231,7 +231,7 @@ public class UIShowListSerias : MonoBehaviour
             GridSeriasDataBase gridSeriasDataBase = AddItem(gridItemPrefab, dataBaseList[i]);
             gridItemList.Add(gridSeriasDataBase);
 
-            if ((curDataBaseName != null) && curDataBaseName.Equals(gridSeriasDataBase.dataBase))
+            if ((curSelectedDataBase != null) && curSelectedDataBase.Equals(gridSeriasDataBase.dataBase))
             {
                 curSelectedItem = gridSeriasDataBase;
                 curSelectedItem.ShowSelected(true);
