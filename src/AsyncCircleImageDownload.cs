@@ -77,9 +77,9 @@ public class AsyncCircleImageDownload : MonoBehaviour
     public bool Init()
     {
 
-        if (!Directory.Exists(Application.persistentDataPath + "/ImageCache/"))
+        if (!Directory.Exists(path))
         {
-            Directory.CreateDirectory(Application.persistentDataPath + "/ImageCache/");
+            Directory.CreateDirectory(path);
         }
         if (placeholder == null)
         {
@@ -127,7 +127,7 @@ public class AsyncCircleImageDownload : MonoBehaviour
 
     IEnumerator LoadLocalImage(string url, Image image)
     {
-        string filePath = "file://" + path + url.GetHashCode();
+        string filePath = ConstSettings.PREFIX_FILE + path + url.GetHashCode();
         Debug.Log("getting local image: " + filePath);
         WWW www = new WWW(filePath);
         yield return www;

@@ -177,7 +177,7 @@ public class UICameraing : MonoBehaviour
         // The early return runs both for a manual stop and for the tween's own completion; it
         // fires when 5 seconds or less have passed or the recorder has already reported VideoStop,
         // and then the recorder keeps running.
-        if (timePast <= 5f || isStop)
+        if (timePast <= minSeconds || isStop)
         {
             UIMessageTimer.OpenUI("拍摄时间太短", 2.0f);
             return;

@@ -244,7 +244,7 @@ public class UICameraingSerias : UIBase
     public void StopRecord()
     {
 
-        if (timePast <= 5f || isStop)
+        if (timePast <= minSeconds || isStop)
         {
             return;
         }

@@ -107,7 +107,7 @@ public class UIMain : MonoBehaviour {
         string savePath = ConstSettings.GetPathRoot(); //地址确认
         // One file per start, named from the local time to the second, e.g. TX_2000-01-31_13-05-09
         // plus the mp4 extension. Two starts within one second give the same name.
-        ARBuilder.Instance.RecorderBehaviour.OutputFile = savePath + "TX_" + System.DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + ConstSettings.EXT_MP4;
+        ARBuilder.Instance.RecorderBehaviour.OutputFile = savePath + ConstSettings.PREFIX_VIDEO_FILE + System.DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss") + ConstSettings.EXT_MP4;
 
         ShowPanelCameraingView();
         ShowCameraingViewBackNO();
