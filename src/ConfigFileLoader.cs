@@ -141,8 +141,7 @@ public class ConfigFileLoader : MonoBehaviour {
         {
             return string.Empty;
         }
-        string textLocal = System.IO.File.ReadAllText(Application.persistentDataPath + "/" + CONFIG_FILE_NAME);
-        return textLocal;
+        return System.IO.File.ReadAllText(Application.persistentDataPath + "/" + CONFIG_FILE_NAME);
 
     }
 

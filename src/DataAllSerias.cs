@@ -100,8 +100,7 @@ public class DataAllSerias
 
         foreach (DataSerias series in listAllSerias)
         {
-            List<DataBase> listdata = series.GetAviableDataBase();
-            listResult.AddRange(listdata);
+            listResult.AddRange(series.GetAviableDataBase());
         }
 
         listAllDataBase = listResult;
